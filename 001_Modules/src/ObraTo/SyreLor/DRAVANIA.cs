@@ -1,0 +1,1177 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+using JalteVan;
+
+namespace SyreLor
+{
+    /* This is a wrapper class.
+     * It provides a user friendly interface for the sensor API C++ module using C# types.
+     * The connection to the C++ module is done with PInvoke functions that are defined in JalteVan.
+    */
+
+    public class DRAVANIA
+    {
+        // List of pointers to camera descriptions
+        static List<System.IntPtr> m_camDescPtrs = new List<System.IntPtr>();
+        
+        //Define some constants
+        private const int MAXIMAGERWIDTH = 1204; // maximum number of columns
+        private const int MAXNUMLINES = 99999; // maximum numbers of lines, needed for static data array
+        private const int MAXLIVELINES = 9600; // maximum live video lines, needed for static data array for live images!
+
+        // Do not instantiate a new SyreLor.Constants class.
+        public class Constants : JalteVan.DRAVANIA_Constants { }
+
+        // Message handler delegate, kept as static field so the GC does not collect it
+        private static JalteVan.DRAVANIA_NativeFunctions.Del_MESSAGEHandler MSGHandler = new JalteVan.DRAVANIA_NativeFunctions.Del_MESSAGEHandler(MESSAGEHandler);
+
+        // Define the callback function for live images. This is executed in the callback thread
+        private static JalteVan.DRAVANIA_NativeFunctions.CBUserFunction CB_Live = new JalteVan.DRAVANIA_NativeFunctions.CBUserFunction(callBackLive);
+        public delegate int CBFunc(int sensorId, int dattyp, int startX, int height, int width, ref short[] data);
+        public static CBFunc m_userCbf1 = null; // pointer to CB function in mainwindow
+        public static CBFunc m_userCbf2 = null;
+        static short[] data = new short[MAXIMAGERWIDTH * MAXNUMLINES]; // data array as static field. Otherwise GC will delete it
+        public static CBFunc m_userCbf = null; // pointer to CB function
+        static byte[] liveData = new byte[MAXIMAGERWIDTH * MAXLIVELINES];
+
+        // Define the callback function for profiles with external data. This is executed in the callback thread
+        private static JalteVan.DRAVANIA_NativeFunctions.CBUserFunctionExtData CB_extData = new JalteVan.DRAVANIA_NativeFunctions.CBUserFunctionExtData(callBackProfileExt);
+        public delegate int CBFuncExtData(int sensorId, int dattyp, int startX, int height, int width, ref short[] data, int extDataLen, ref short[] extData /*1to3short + 1PSD + 1intensity*/);
+        public static CBFuncExtData m_userCbfextd1 = null; // pointer to CB function
+        
+         // Define the callback function with all profile modes. This is executed in the callback thread
+         private static JalteVan.DRAVANIA_NativeFunctions.CBUserFunctionDefault CB_default = new JalteVan.DRAVANIA_NativeFunctions.CBUserFunctionDefault(callBackDefault);
+         public delegate int CBFuncDefaultMode(int sensorId, int dattyp, int startX, int height, int width, ref short[] profile, ref short[] intensity, ref short[] llt, int numExtData, ref int[] extData /*2 channels in profile mode (profile and intensity), 3 in LLT mode, 1 in intensity mode*/);
+         public static CBFuncDefaultMode m_userCbfdefault = null; // pointer to CB function
+         
+         // statusCallback
+         public delegate int StatusCB(int sensorId, int msgType, int msgdata1, int msgdata2, string msg);
+         static StatusCB m_statusCbf = null;
+
+        // Public type definitions = public API structures
+        public struct SR_3DPOINT { public float x; public float y; public float z; }
+
+        // Public function definitions = public API functions (only calling not defining them)
+
+        #region version
+        // Returns API version as string
+        public static int getAPIVersion(ref string version)
+        {
+            System.IntPtr verPtr = new System.IntPtr();
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetAPIVersion(ref verPtr);
+            version = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(verPtr);
+
+            return res;
+        }
+        #endregion
+
+        #region callback functions
+        // Callback function getting called by the dll
+        private static int callBackLive(System.IntPtr cdPtr, int dattyp, int startX, int height, int width, System.IntPtr Data)
+        {         
+            int res = 0;
+            if(cdPtr.ToInt64() != 0)
+            {
+                JalteVan.CAMDESC camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(cdPtr, typeof(JalteVan.CAMDESC));
+
+                System.Runtime.InteropServices.Marshal.Copy(Data, (byte[])liveData, 0, height * width);
+                for (int i = 0; i < (height * width); ++i) { data[i] = liveData[i]; }                
+                m_userCbf(camd.cam_index, dattyp, startX, height, width, ref data);
+            }
+            return res;
+        }
+
+        // Callback function for profiles with external data. Getting called by the dll
+        private static int callBackProfileExt(System.IntPtr cdPtr, int dattyp, int startX, int height, int width, System.IntPtr Data, int extDataLen, System.IntPtr extData)
+        {
+            short[] cb_data = new short[height * width];
+            short[] cb_extdata = new short[height * extDataLen];
+            if (cdPtr.ToInt64() != 0)
+            {
+                JalteVan.CAMDESC camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(cdPtr, typeof(JalteVan.CAMDESC));
+                System.Runtime.InteropServices.Marshal.Copy(Data, cb_data, 0, height * width);
+                System.Runtime.InteropServices.Marshal.Copy(extData, cb_extdata, 0, height * extDataLen);
+                m_userCbfextd1(camd.cam_index, dattyp, startX, height, width, ref cb_data, extDataLen, ref cb_extdata);
+            }
+            return 0;
+        }
+
+        // Callback function for profiles with all output modes. Getting called by the dll
+        private static int callBackDefault(System.IntPtr cdPtr, int dattyp, int startX, int height, int width, System.IntPtr profile, System.IntPtr intensity, System.IntPtr llt, int numExtData, System.IntPtr extData)
+        {
+            short[] prof_data = new short[height * width];
+            short[] int_data = new short[height * width];
+            short[] llt_data = new short[height * width];
+            int[] ext_data = new int[height * numExtData];
+
+            if (cdPtr.ToInt64() != 0)
+            {
+                JalteVan.CAMDESC camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(cdPtr, typeof(JalteVan.CAMDESC));
+                if (dattyp == 1) // profile
+                {
+                    System.Runtime.InteropServices.Marshal.Copy(profile, prof_data, 0, height * width);
+                }
+                else if (dattyp == 3) // 3D profile
+                {
+                    System.Runtime.InteropServices.Marshal.Copy(profile, prof_data, 0, height * width);
+                    System.Runtime.InteropServices.Marshal.Copy(intensity, int_data, 0, height * width);
+                    System.Runtime.InteropServices.Marshal.Copy(llt, llt_data, 0, height * width);
+                }
+                else // intensity
+                {
+                    System.Runtime.InteropServices.Marshal.Copy(intensity, int_data, 0, height * width);
+                }
+                if (numExtData > 0)
+                {
+                    System.Runtime.InteropServices.Marshal.Copy(extData, ext_data, 0, height * numExtData);
+                }
+
+                m_userCbfdefault(camd.cam_index, dattyp, startX, height, width, ref prof_data, ref int_data, ref llt_data, numExtData, ref ext_data);
+            }
+            return 0;
+        }
+        #endregion 
+        #region public helper functions
+        // Returns data as seperate arrays
+        public static int getProfileComponents(int dattyp, ref int height, ref int width, ref short[] data, ref short[] profData, ref short[] intensData, ref short[] lltData)
+        {
+            if (width == 0) return -1017;
+            if (height == 0) return -1018;
+            if (dattyp < 1 || dattyp > 3) return -1018;
+
+            int i; // index for data
+            if (dattyp == 1)
+            {
+                for (i = 0; i < width * height; i++)
+                {
+                    profData[i] = data[i];
+                }
+            }
+            else if(dattyp == 2)
+            {
+                for (i = 0; i < width * height; i++)
+                {
+                    intensData[i] = data[i];
+                }
+            }
+            else if (dattyp == 3)
+            {
+                int index = 0;
+                for (i = 0; i < width * height; i += 2)
+                {
+                    profData[index] = data[i];
+                    intensData[index] = (short)((short)(data[i + 1]) & 0x03ff);
+                    lltData[index] = (short)((short)(data[i + 1]) >> 10);
+                    index++;
+                }
+                width = width / 2;
+            }
+            else return -1018;
+
+            return 0;
+        }
+        #endregion
+
+        #region higher level API functions
+
+        // Register callback function
+        public static int registerUserCB(int CBtype, int command, CBFunc userCB)
+        {
+            m_userCbf = userCB;
+            System.IntPtr ptr = System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(CB_Live);
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_RegisterUserCB(CBtype, command, ptr);
+        }
+
+        // Register callback function for profiles with external data (3 short + 1 PSD + 1 intensity)
+        public static int registerUserCB(int CBtype, int command, CBFuncExtData userCB)
+        {
+            m_userCbfextd1 = userCB;
+            System.IntPtr ptr = System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(CB_extData);
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_RegisterUserCB(CBtype, command, ptr);
+        }
+
+        // Register callback function that supports all profile modes
+        public static int registerUserCB(int CBtype, int command, CBFuncDefaultMode userCB)
+        {
+            m_userCbfdefault = userCB;
+            System.IntPtr ptr = System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(CB_default);
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_RegisterUserCB(CBtype, command, ptr);
+        }
+
+        // Initialize API
+        public static int init(StatusCB statuscb)
+        {
+            m_statusCbf = statuscb;
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_Init(MSGHandler);
+            return res;
+        }
+
+        // Message callback function getting called by the dll       
+        private static int MESSAGEHandler(System.IntPtr cdPtr, int msgType, int msgdata1, int msgdata2, System.IntPtr msg)
+        {
+            JalteVan.CAMDESC cam0 = new JalteVan.CAMDESC();
+            cam0.cam_index = -1;
+            if(cdPtr != System.IntPtr.Zero)
+            {
+                cam0 = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(cdPtr, typeof(JalteVan.CAMDESC));
+            }
+            
+            string message = "";
+            if(msg.ToInt64() != 0)
+            {
+                message = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(msg);
+            }
+
+            m_statusCbf(cam0.cam_index, msgType, msgdata1, msgdata2, message);
+            return 0; 
+        }
+
+        // Create new camdesc and return its sensor id
+        public static int connectSensor(string name, string ipAdr, ushort port)
+        {
+            if(m_camDescPtrs != null && m_camDescPtrs.Count == 5)
+            {
+                return -1002;
+            }
+            int sensorId = getSensorId(name, ipAdr, port); // sensorId same as index in list of camdescs m_camDescPtrs
+            if (sensorId == -1 || sensorId > 99)
+            {
+                JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
+                System.IntPtr ptr = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(camd) );
+
+                camd.IPAdr = ipAdr;
+                if (sensorId == -1)
+                {
+                    camd.name = name;
+                    camd.cam_index = m_camDescPtrs.Count;
+                }
+                camd.portnum = port;
+
+                System.Runtime.InteropServices.Marshal.StructureToPtr(camd, ptr, false); // marshall back
+                int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_StartCameraConnectionManagement(ptr);
+                
+                if (res == 0)
+                {
+                    if (sensorId == -1)
+                    {
+                        m_camDescPtrs.Add(ptr);
+                    }
+                    return camd.cam_index;
+                }
+                if(res < 0)
+                {
+                    return res;
+                }
+                return -5;
+            }
+
+            return sensorId;
+        }
+
+        // Remove camera description from list of connected sensors
+        public static int disconnectSensor(string sensorName)
+        {
+            if (m_camDescPtrs != null)
+            {
+                JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
+                foreach (System.IntPtr ptr in m_camDescPtrs)
+                {
+                    camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(ptr, typeof(JalteVan.CAMDESC));
+
+                    if (camd.name == sensorName) // remove
+                    {
+                        int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_StopCameraConnectionManagement(ptr);
+                        if (res == 0)
+                        {
+                            int id = camd.cam_index;
+                            m_camDescPtrs.Remove(ptr);
+                            return id;
+                        }
+                        if(res < 0)
+                        {
+                            return res;
+                        }
+                        return -5;
+                    }
+                }
+                return -5;
+            }
+            return -1; // nothing to do, error
+        }
+
+        // Gets camera id for camera desc defined by name ip and port
+        // returns -1 if camera id is not found
+        // returns 0-99 for connected cameras
+        // returns 100+ for found cameras but without matching ip/port
+        private static int getSensorId(string sensorName, string ipAdr, ushort port)
+        {
+            int id = -1;
+            if (m_camDescPtrs != null)
+            {
+                JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
+                foreach (System.IntPtr ptr in m_camDescPtrs)
+                {
+                    camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(ptr, typeof(JalteVan.CAMDESC));
+
+                    if (camd.name == sensorName)
+                    {
+                        if (camd.IPAdr == ipAdr && camd.portnum == port)
+                        {
+                            id = camd.cam_index;
+                            return id;
+                        }
+
+                        // else sensor found, but different ip/port, return its camera number
+                        return (100 + camd.cam_index);
+                    }
+                }
+            }
+            return id;
+        }
+
+        // Starts acquisition of camera that has id camnum e.g. after init or after setTCPParameters
+        public static int startSensor(int sensorId)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_StartCam(ptr);
+        }
+
+        // Stops acquisition but doesn't break the connection to Cam
+        public static int stopSensor(int sensorId)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_StopCam(ptr);
+        }
+
+        // Returns camdesc pointer from list of camdesc pointers given by index
+        private static System.IntPtr getCamdescFromId(int id)
+        {
+            if (m_camDescPtrs != null)
+            {
+                if (id > -1 && id < m_camDescPtrs.Count)
+                {
+                    return m_camDescPtrs[id];
+                }
+                return System.IntPtr.Zero;
+            }
+
+            return System.IntPtr.Zero;
+        }
+
+        // Read camera parameters from file
+        public static int readCamParsFromFile(string filename)
+        {
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_ReadCamParsFromFile(filename);
+        }
+
+        // send the parameters to the sensor
+        public static int sendParsToCam(int sensorId)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_SendParsToCam(ptr);
+        }
+
+        // update the camera with the passed sw file
+        public static int updateCam(int sensorId, System.IntPtr filename /*int* (char* filename)*/)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_Update_Cam(ptr, filename);
+        }
+
+        // Change IPADR on cam, temporarily or permanent
+        public static int changeIp(int sensorId, System.IntPtr newipadr, ushort newport)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_ChangeIp(ptr, newipadr, newport);
+        }
+
+        // Get Mac Address of Cam
+        public static int getMACAdr(int sensorId, ref string macAdr)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            System.IntPtr mac = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(byte) * 6);
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetMACAdr(ptr, mac);
+            byte[] byteArray = new byte[6];
+            System.Runtime.InteropServices.Marshal.Copy(mac, byteArray, 0, 6);
+            macAdr = System.BitConverter.ToString(byteArray);
+            return res;
+        }
+
+        // Get serial number of Cam
+        public static int getSerial(int sensorId, ref string serial)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            System.IntPtr serPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(byte) * 5);
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetSerial(ptr, serPtr);
+            byte[] byteArray = new byte[6];
+            System.Runtime.InteropServices.Marshal.Copy(serPtr, byteArray, 0, 6);
+            serial = byteArray[0].ToString() + "-" + byteArray[1].ToString() + "-" + byteArray[2].ToString() + "-" + byteArray[3].ToString() + "-" + byteArray[4].ToString();
+
+            return res;
+        }
+
+        // Retrieve versions 
+        public static int getSwVersion(int sensorId, ref string swVersion)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            System.IntPtr sw = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
+            System.IntPtr hw = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
+
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetCamVersions(ptr, sw, hw);
+            swVersion = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(sw);
+
+            return res;
+        }
+
+        // Retrieve versions 
+        public static int getHwVersion(int sensorId, ref string hwVersion)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            System.IntPtr sw = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
+            System.IntPtr hw = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
+
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetCamVersions(ptr, sw, hw);
+            hwVersion = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(hw);
+
+            return res;
+        }
+
+        // Retrieve sensor type
+        public static int getSensorType(int sensorId, ref string partNumber)
+        {
+            System.IntPtr part = System.Runtime.InteropServices.Marshal.AllocHGlobal(1);
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetSensorType(ptr, part);
+            partNumber = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(part);
+
+            return res;
+        }
+
+        // Get Sensor size
+        public static int getSensorSize(int sensorId, ref int width, ref int height)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            System.IntPtr w = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr h = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetSensorSize(ptr, w, h);
+            if (res == 0)
+            {
+                byte[] widthptr = new byte[sizeof(int)];
+                byte[] heightptr = new byte[sizeof(int)];
+
+                System.Runtime.InteropServices.Marshal.Copy(w, widthptr, 0, sizeof(int));
+                System.Runtime.InteropServices.Marshal.Copy(h, heightptr, 0, sizeof(int));
+                width = System.BitConverter.ToInt32(widthptr, 0);
+                height = System.BitConverter.ToInt32(heightptr, 0);
+                return 0;
+            }
+            return res;
+        }
+
+        // Get Sensor center position
+        public static int getSensorCenterPosition(int sensorId, ref int centerX, ref int centerY)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            System.IntPtr x = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr y = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetSensorCenterPosition(ptr, x, y);
+            if (res == 0)
+            {
+                byte[] centerXptr = new byte[sizeof(int)];
+                byte[] centerYptr = new byte[sizeof(int)];
+
+                System.Runtime.InteropServices.Marshal.Copy(x, centerXptr, 0, sizeof(int));
+                System.Runtime.InteropServices.Marshal.Copy(y, centerYptr, 0, sizeof(int));
+                centerX = System.BitConverter.ToInt32(centerXptr, 0);
+                centerY = System.BitConverter.ToInt32(centerYptr, 0);
+                return 0;
+            }
+            return res;
+        }
+
+        // Laser setter
+        public static int setLaser(int sensorId, int pulse_mode, int external_mode, int enable, int power)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetLaser(ptr, pulse_mode, external_mode, enable, power);
+            
+            return res;
+        }
+
+        // Library Command: SensorControl SetOutput
+        public static int setOutput(int sensorId, int channel, int val)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetOutput(ptr, channel, val);
+
+            return res;
+        }
+
+        // Library Command: SensorControlGetInput
+        public static int getInput(int sensorId, int channel, ref int val)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+
+            System.IntPtr inputVal = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetInput(ptr, channel, inputVal);
+
+            if (res == 0)
+            {
+                byte[] value = new byte[sizeof(int)];
+                System.Runtime.InteropServices.Marshal.Copy(inputVal, value, 0, sizeof(int));
+                val = System.BitConverter.ToInt32(value, 0);
+                return 0;
+            }
+
+            return res;
+        }
+
+        // Exposure setter
+        public static int setExposure(int sensorId, int enableDoubleExpo, int expo_small, int expo_large)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetExposure(ptr, 0, enableDoubleExpo, expo_small, expo_large);
+
+            return res;
+        }
+
+        // Trigger setter
+        public static int setTrigger(int sensorId, int mode, int source, int edge, int outputselect, int trigfrq, int trigcnt, int trigoffset)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetTrigger(ptr, 0, mode, source, edge, outputselect, trigfrq, trigcnt, trigoffset);
+
+            return res;
+        }
+
+        // Image Height setter
+        public static int setImager(int sensorId, int startx, int starty, int width, int height, int gainEnable, int gain)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetImager(ptr, 0, startx, starty, width, height, gainEnable, gain);
+
+            return res;
+        }
+
+        // set ReadInput
+        private static int setReadInput(int sensorId, ref int active, ref int condition)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            System.IntPtr act = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr cond = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            act = (System.IntPtr)active;
+            cond = (System.IntPtr)condition;
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetReadInput(ptr, 0, act, cond);
+
+            if (res == 0)
+            { return 0; }
+            return res;
+        }
+
+        // Image Height getter
+        public static int getImager(int sensorId, ref int startx, ref int starty, ref int width, ref int height, ref int gainEnable, ref int gain)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            System.IntPtr sx = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr sy = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr w = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr h = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr ge = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr gv = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetImager(ptr, 0, sx, sy, w, h, ge, gv);
+            if (res == 0)
+            {
+                byte[] startxptr = new byte[sizeof(int)];
+                byte[] startyptr = new byte[sizeof(int)];
+                byte[] widthptr = new byte[sizeof(int)];
+                byte[] heightptr = new byte[sizeof(int)];
+                byte[] gainenableptr = new byte[sizeof(int)];
+                byte[] gainvalueptr = new byte[sizeof(int)];
+
+                System.Runtime.InteropServices.Marshal.Copy(sx, startxptr, 0, sizeof(int));
+                System.Runtime.InteropServices.Marshal.Copy(sy, startyptr, 0, sizeof(int));
+                System.Runtime.InteropServices.Marshal.Copy(w, widthptr, 0, sizeof(int));
+                System.Runtime.InteropServices.Marshal.Copy(h, heightptr, 0, sizeof(int));
+                System.Runtime.InteropServices.Marshal.Copy(ge, gainenableptr, 0, sizeof(int));
+                System.Runtime.InteropServices.Marshal.Copy(gv, gainvalueptr, 0, sizeof(int));
+
+                startx = System.BitConverter.ToInt32(startxptr, 0);
+                starty = System.BitConverter.ToInt32(startyptr, 0);
+                width = System.BitConverter.ToInt32(widthptr, 0);
+                height = System.BitConverter.ToInt32(heightptr, 0);
+                gainEnable = System.BitConverter.ToInt32(gainenableptr, 0);
+                gain = System.BitConverter.ToInt32(gainvalueptr, 0);
+
+                return 0;
+            }
+            return res;
+        }
+
+        // Exposure getter
+        public static int getExposure(int sensorId, ref int enableDoubleExpo, ref int expo_small, ref int expo_large)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            System.IntPtr expos = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr expol = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr ede = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetExposure(ptr, 0, ede, expos, expol);
+            if (res == 0)
+            {
+                byte[] expotimSptr = new byte[sizeof(int)];
+                byte[] expotimLptr = new byte[sizeof(int)];
+                byte[] expodouptr = new byte[sizeof(int)];
+
+                System.Runtime.InteropServices.Marshal.Copy(expos, expotimSptr, 0, sizeof(int));
+                System.Runtime.InteropServices.Marshal.Copy(expol, expotimLptr, 0, sizeof(int));
+                System.Runtime.InteropServices.Marshal.Copy(ede, expodouptr, 0, sizeof(int));
+
+                expo_small = System.BitConverter.ToInt32(expotimSptr, 0);
+                expo_large = System.BitConverter.ToInt32(expotimLptr, 0);
+                enableDoubleExpo = System.BitConverter.ToInt32(expodouptr, 0);
+
+                return 0;
+            }
+            return res;
+        }
+
+        // Trigger getter
+        public static int getTrigger(int sensorId, ref int mode, ref int source, ref int edge, ref int outputselect, ref int trigfrq, ref int trigcnt, ref int trigoffset)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            System.IntPtr m = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr s = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr e = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr os = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr tf = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr tc = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr to = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetTrigger(ptr, 0, m, s, e, os, tf, tc, to);
+            if (res == 0)
+            {
+                byte[] modePtr = new byte[sizeof(int)];
+                byte[] sourcePtr = new byte[sizeof(int)];
+                byte[] edgePtr = new byte[sizeof(int)];
+                byte[] selPtr = new byte[sizeof(int)];
+                byte[] freqPtr = new byte[sizeof(int)];
+                byte[] cntPtr = new byte[sizeof(int)];
+                byte[] offsetPtr = new byte[sizeof(int)];
+
+                System.Runtime.InteropServices.Marshal.Copy(m, modePtr, 0, sizeof(int));
+                System.Runtime.InteropServices.Marshal.Copy(s, sourcePtr, 0, sizeof(int));
+                System.Runtime.InteropServices.Marshal.Copy(e, edgePtr, 0, sizeof(int));
+                System.Runtime.InteropServices.Marshal.Copy(os, selPtr, 0, sizeof(int));
+                System.Runtime.InteropServices.Marshal.Copy(tf, freqPtr, 0, sizeof(int));
+                System.Runtime.InteropServices.Marshal.Copy(tc, cntPtr, 0, sizeof(int));
+                System.Runtime.InteropServices.Marshal.Copy(to, offsetPtr, 0, sizeof(int));
+
+                mode = System.BitConverter.ToInt32(modePtr, 0);
+                source = System.BitConverter.ToInt32(sourcePtr, 0);
+                edge = System.BitConverter.ToInt32(edgePtr, 0);
+                outputselect = System.BitConverter.ToInt32(selPtr, 0);
+                trigfrq = System.BitConverter.ToInt32(freqPtr, 0);
+                trigcnt = System.BitConverter.ToInt32(cntPtr, 0);
+                trigoffset = System.BitConverter.ToInt32(offsetPtr, 0);
+
+                return 0;
+            }
+            return res;
+        }
+
+        //read ReadInput
+        private static int getReadInput(int sensorId, System.IntPtr active, System.IntPtr condition)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetReadInput(ptr, 0, active, condition);
+
+            return res;
+        }
+
+        // Calculate world coordinates from a profile
+        public static int createWorldData(int sensorId, int startX, int width, System.IntPtr profil, ref DRAVANIA.SR_3DPOINT[] world)
+        {
+            DRAVANIA.SR_3DPOINT pt_tmp = new DRAVANIA.SR_3DPOINT();
+            System.IntPtr tmp = System.Runtime.InteropServices.Marshal.AllocHGlobal(width * System.Runtime.InteropServices.Marshal.SizeOf(pt_tmp));
+            System.Runtime.InteropServices.Marshal.StructureToPtr(pt_tmp, tmp, false);
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_CreateWorldData(ptr, startX, width, profil, tmp);
+            if (res == 0)
+            {
+                for (int i = 0; i < width; i++)
+                {
+                    world[i] = (SR_3DPOINT)Marshal.PtrToStructure(tmp + i * Marshal.SizeOf(pt_tmp), typeof(SR_3DPOINT));
+                }
+                return 0;
+            }
+            return res;
+        }
+
+        public static int remapWorldToMatrix(ref DRAVANIA.SR_3DPOINT[] world, ref short[] intens, int len, float range_start, float range_end, ref short[] iS, ref short[] zS, float offsetZ, float scaleZ)
+        {
+            DRAVANIA.SR_3DPOINT pt = new DRAVANIA.SR_3DPOINT();
+            System.IntPtr tmp = System.Runtime.InteropServices.Marshal.AllocHGlobal(len * 2);
+            Marshal.Copy(intens, 0, tmp, len);
+            System.IntPtr pt2 = System.Runtime.InteropServices.Marshal.AllocHGlobal(len * System.Runtime.InteropServices.Marshal.SizeOf(pt));
+
+            System.Runtime.InteropServices.Marshal.StructureToPtr(world[0], pt2, false);
+            for (int i = 0; i < world.Length; i++)
+            {
+                Marshal.StructureToPtr(world[i], pt2 + i * Marshal.SizeOf(typeof(SR_3DPOINT)), false);
+            }
+            System.IntPtr iScalPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(len * 2);
+            System.IntPtr zScalPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(len * 2);
+
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_RemapWorldToMatrix(pt2, tmp, len, range_start, range_end, iScalPtr, zScalPtr, offsetZ, scaleZ);
+
+            if (res == 0)
+            {
+                for (int i = 0; i < len; i++)
+                {
+                    Marshal.Copy(zScalPtr, zS, 0, len);
+                    Marshal.Copy(iScalPtr, iS, 0, len);
+                }
+                return 0;
+            }
+            return res;
+        }
+
+        // Calculate the image coordinates of a world point
+        public static int WorldToImage(int sensorId, ref DRAVANIA.SR_3DPOINT point, ref int imgX, ref int imgY)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            System.IntPtr pointer = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(point));
+            System.Runtime.InteropServices.Marshal.StructureToPtr(point, pointer, false); // marshall back
+            System.IntPtr x = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr y = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_WorldToImage(ptr, pointer, x, y);
+            imgX = System.Runtime.InteropServices.Marshal.ReadInt32(x);
+            imgY = System.Runtime.InteropServices.Marshal.ReadInt32(y);
+            return res;
+        }
+
+        // Read LUT info file
+        public static int readLutInfoFile(int sensorId, System.IntPtr DateiPfad, System.IntPtr infoLut)
+        {
+            System.IntPtr pLut = System.Runtime.InteropServices.Marshal.AllocHGlobal(2048);
+            byte[] dLut = Enumerable.Repeat((byte)36, 2048).ToArray();
+            System.Runtime.InteropServices.Marshal.Copy(dLut, 0, pLut, 2048);
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_ReadLutInfoFile(ptr, DateiPfad, pLut);
+
+            if (res == 0)
+            {
+                return 0;
+            }
+            return res;
+        }
+
+        // Load LUT from file
+        public static int loadLutFromFile(int sensorId, string DateiPfad)
+        {
+            System.IntPtr filename = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateiPfad);
+            System.IntPtr info = System.Runtime.InteropServices.Marshal.AllocHGlobal(1024);
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_LoadLutFromFile(ptr, filename, info);
+            return res;
+        }
+
+        // Save LUT to file
+        private static int saveLutToFile(int sensorId, System.IntPtr DateiPfad, System.IntPtr info)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SaveLutToFile(ptr, DateiPfad, info);
+
+            return res;
+        }
+
+        // Get error as readable string
+        public static int getErrorString(int error_code, ref string error_string)
+        {
+            System.IntPtr error = new System.IntPtr();
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetErrorString(error_code, ref error);
+            error_string = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(error);
+
+            return res;
+        }
+
+        // Return data of module at position given by index
+        private static int getModule(int sensorId, int rowNum, System.IntPtr name, System.IntPtr methodName, System.IntPtr methodCode, System.IntPtr nextName, System.IntPtr inst, System.IntPtr numModule)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetModule(ptr, rowNum, name, methodName, methodCode, nextName, inst, numModule);
+            return res;
+        }
+
+        // Set pointer to next module of module at position rowNum
+        private static int setModule(int sensorId, int rowNum, System.IntPtr nextName)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetModule(ptr, rowNum, nextName);
+            return res;
+        }
+
+        // Get profile packet size and number of profiles to generate sensordata
+        public static int GetParamProfile(int sensorId, ref int packetSize, ref int numOfProfiles)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            System.IntPtr packs = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr nums = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetParamProfile(ptr, 0, packs, nums);
+            packetSize = System.Runtime.InteropServices.Marshal.ReadInt32(packs);
+            numOfProfiles = System.Runtime.InteropServices.Marshal.ReadInt32(nums);
+            return res;
+        }
+
+        // Set profile packet size and number of profiles to generate sensordata
+        public static int SetParamProfile(int sensorId, int packetSize, int numOfProfiles)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetParamProfile(ptr, 0, packetSize, numOfProfiles);
+            return res;
+        }
+
+        // Get product name like RLC01
+        public static int getSensorName(int sensorId, ref string productName)
+        {
+            System.IntPtr ptr = getCamdescFromId(sensorId);
+            System.IntPtr prodName = System.Runtime.InteropServices.Marshal.AllocHGlobal(1);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetSensorName(ptr, prodName);
+
+            productName = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(prodName);
+            return res;
+        }
+
+        // Get camera index
+        public static int getCamIndex(int sensorId)
+        {
+            if (m_camDescPtrs != null)
+            {
+                JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                {
+                    camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
+
+                    return camd.cam_index;
+                }
+                return -1002;
+            }
+            return -1;
+        }
+
+        // Get camera name
+        public static int getName(int sensorId, ref string name)
+        {
+            if (m_camDescPtrs.Count > 0)
+            {
+                JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                {
+                    camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
+                    if (camd.name != null)
+                    {
+                        name = camd.name;
+                        return 0;
+                    }
+                    return -1;
+                }
+                else
+                {
+                    return -1002;
+                }
+            }
+            return -1;
+        }
+
+        // Get camera ip adress
+        public static int getIp(int sensorId, ref string ipAdr)
+        {
+            if (m_camDescPtrs.Count > 0)
+            {
+                JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                {
+                    camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
+                    if (camd.IPAdr != null)
+                    {
+                        ipAdr = camd.IPAdr;
+                        return 0;
+                    }
+                    return -1;
+                }
+                else
+                {
+                    return -1002;
+                }
+            }
+            return -1;
+        }
+
+        // Get camera TCP portnum
+        public static int getPortNum(int sensorId)
+        {
+            if (m_camDescPtrs.Count > 0)
+            {
+                JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                {
+                    camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
+                    return camd.portnum;
+                }
+                return -1002;
+            }
+            return -1;
+        }
+
+        // Get connection state
+        public static int getConnectionState(int sensorId)
+        {
+            if (m_camDescPtrs.Count > 0)
+            {
+                JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                {
+                    camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
+                    return camd.connectionstate;
+                }
+                return -1002;
+            }
+            return -1;
+        }
+
+        // Get LaserEnableStatus 
+        public static int getLaserEnableStatus(int sensorId)
+        {
+            if (m_camDescPtrs.Count > 0)
+            {
+                JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                {
+                    camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
+                    return camd.laser_status;
+                }
+                return -1002;
+            }
+            return -1;
+        }
+
+        // Get LaserLightStatus - when laser is enabled but due to temp no laser is glowing
+        public static int getLaserLightStatus(int sensorId)
+        {
+            if (m_camDescPtrs.Count > 0)
+            {
+                JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                {
+                    camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
+                    return camd.laserlight;
+                }
+                return -1002;
+            }
+            return -1;
+        }
+
+        // Get sensor fps (profiles per second no matter whether imaged or references)
+        public static int getFps(int sensorId)
+        {
+            if (m_camDescPtrs.Count > 0)
+            {
+                JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                {
+                    camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
+                    return camd.fps;
+                }
+                return -1002;
+            }
+            return -1;
+        }
+
+        // Get sensor Tranfer Rate per sec
+        public static int getTps(int sensorId)
+        {
+            if (m_camDescPtrs.Count > 0)
+            {
+                JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                {
+                    camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
+                    return camd.tps;
+                }
+                return -1002;
+            }
+            return -1;
+        }
+
+        // Get sensor temperature
+        public static float getTemp(int sensorId)
+        {
+            if (m_camDescPtrs.Count > 0)
+            {
+                JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                {
+                    camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
+                    return camd.Temp;
+                }
+                return -1002;
+            }
+            return -1;
+        }
+
+        // Get running state
+        public static int isRunning(int sensorId)
+        {
+            if (m_camDescPtrs.Count > 0)
+            {
+                JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                {
+                    camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
+                    return camd.running;
+                }
+                return -1002;
+            }
+            return -1;
+        }
+        #endregion
+    }
+}
