@@ -52,6 +52,21 @@ namespace SyreLor
         // Public type definitions = public API structures
         public struct SR_3DPOINT { public float x; public float y; public float z; }
 
+        // Status message data: msgType 4 (data) with msgdata1 STATUS_PONG is the sensor's alive message
+        public enum Status { STATUS_PONG = 1 }
+
+        // Connection state as returned by getConnectionState (STATE_CAMERA_CONNECTED)
+        public enum ConnState { CONN_CONNECTED = 30 }
+
+        // Callback types for registerUserCB: event based live images (SRCB_CAMDATAMODE), default mode profiles (SRCB_SENSORDEFAULTMODE)
+        public enum CB_TYPE { CBTYPE_EVENTBASED = 1, CBTYPE_DEFAULT = 10 }
+
+        // Callback data channels for registerUserCB (DEFAULT_LIVEIMAGE_CHANNEL, DEFAULT_PROFILEIMAGE_CHANNEL)
+        public enum CbData { CBDATA_PROFILE = 0x8010, CBDATA_ALL = 0x8020 }
+
+        // Parameter files of the demo: par=0 live image, par=1 3D fixed mode
+        public enum CONFIG_PARFILES { PAR_SR7000_LIVEIMAGE = 0, PAR_SR7000_3DFIXEDMODE = 1 }
+
         // Public function definitions = public API functions (only calling not defining them)
 
         #region version
