@@ -169,6 +169,10 @@ public static bool param_loaded = false;
         packet.numExtData = numExtData;
         packet.extData = extData;
         GlobalVariables.count++;
+        lock (GlobalVariables.PacketQueue)
+          {
+          GlobalVariables.PacketQueue.Enqueue(packet);
+          }
         }
       return 0;
     }
