@@ -491,7 +491,7 @@ namespace SyreLor
         // Retrieve sensor type
         public static int getSensorType(int sensorId, ref string partNumber)
         {
-            System.IntPtr part = System.Runtime.InteropServices.Marshal.AllocHGlobal(1);
+            System.IntPtr part = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
             System.IntPtr ptr = getCamdescFromId(sensorId);
             if (ptr == System.IntPtr.Zero)
             {
@@ -984,7 +984,7 @@ namespace SyreLor
         public static int getSensorName(int sensorId, ref string productName)
         {
             System.IntPtr ptr = getCamdescFromId(sensorId);
-            System.IntPtr prodName = System.Runtime.InteropServices.Marshal.AllocHGlobal(1);
+            System.IntPtr prodName = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
             if (ptr == System.IntPtr.Zero)
             {
                 return -1;

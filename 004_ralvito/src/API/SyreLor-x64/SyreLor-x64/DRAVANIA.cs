@@ -661,7 +661,7 @@ namespace SyreLor
         /// <returns></returns>
         public static SR_Result getSensorType(int sensorId, ref string partNumber)
         {
-            IntPtr pSensorType = Marshal.AllocHGlobal(1);
+            IntPtr pSensorType = Marshal.AllocHGlobal(64);
             IntPtr cdPtr = getCamdescFromId(sensorId);
             if (cdPtr == IntPtr.Zero)
             {
@@ -1433,7 +1433,7 @@ namespace SyreLor
         public static SR_Result getSensorName(int sensorId, ref String productName)
         {
             IntPtr cdPtr = getCamdescFromId(sensorId);
-            IntPtr sensorName = Marshal.AllocHGlobal(1);
+            IntPtr sensorName = Marshal.AllocHGlobal(64);
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
