@@ -179,16 +179,21 @@ namespace SyreLor.Tests
         {
             int id = Connect();
             var numbers = new List<short>();
+            var lengths = new List<(int extDataLen, int dataLength)>();
             DRAVANIA.registerUserCB(C.SRCB_CAMDATAEXTMODE, C.DEFAULT_PROFILEIMAGE_CHANNEL,
                 (int sensorId, int dattyp, int startX, int h, int w, ref short[] data, int extDataLen, ref short[] extData) =>
                 {
-                    Assert.Equal((1, h * w), (extDataLen, data.Length));
-                    lock (numbers) numbers.AddRange(extData);
+                    lock (numbers)
+                    {
+                        numbers.AddRange(extData);
+                        lengths.Add((extDataLen, data.Length / w));
+                    }
                     return 0;
                 });
             SendPars(id, FixedModePar, 10, 30, 0, 0, 1280, 1024);
             Assert.Equal(0, DRAVANIA.startSensor(id));
             WaitFor(() => DRAVANIA.isRunning(id) == 0);
+            Assert.Equal(new[] { (1, 10), (1, 10), (1, 10) }, lengths);     // one value a profile, 10 profiles a packet
             Assert.Equal(Enumerable.Range(0, 30).Select(n => (short)n), numbers);    // each profile's running number
         }
 
