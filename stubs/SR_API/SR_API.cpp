@@ -258,8 +258,7 @@ static void heartbeatThread(Camera* cam)
             std::lock_guard<std::mutex> lock(g_mutex);
             for (int i = 0; i < 4; i++)
             {
-                cam->cd->digio_in[i] = cam->outputs[i];     // inputs 0-3 are wired to outputs 0-3
-                bits |= cam->outputs[i] << (8 + i);
+                bits |= cam->outputs[i] << (8 + i);         // inputs 0-3 are wired to outputs 0-3
             }
             cam->cd->Temp = 30.0f + (cam->cd->laserlight ? cam->laser[3] * 0.05f : 0.0f) + (cam->cd->running ? 3.0f : 0.0f);
         }
@@ -854,7 +853,7 @@ SR_EXPORT int LIBCALL SR_API_SetOutput(CAMDESC* cd, int channel, int val)
     }
     cam->outputs[channel] = val;
     cd->digio_out[channel] = val;
-    cd->digio_in[channel] = val;
+    cd->digio_in[channel] = val;                    // input wired to the output
     return SR_OK;
 }
 
