@@ -251,6 +251,10 @@ namespace SyreLor.Tests
         public void LutWorldDataAndBack()
         {
             int id = Connect();
+            IntPtr path = Marshal.StringToHGlobalAnsi(Lut), info = Marshal.AllocHGlobal(260);
+            Marshal.WriteByte(info, 0);
+            Assert.Equal(0, DRAVANIA.readLutInfoFile(id, path, info));
+            Assert.Equal("SRN_00-00-810", Marshal.PtrToStringAnsi(info));
             Assert.Equal(0, DRAVANIA.loadLutFromFile(id, Lut));
             short[] profile = { 0, 500 * 16, 300 * 16 };
             IntPtr pProfile = Marshal.AllocHGlobal(profile.Length * 2);

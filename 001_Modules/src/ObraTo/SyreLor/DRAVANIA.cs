@@ -880,7 +880,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_ReadLutInfoFile(ptr, DateiPfad, pLut);
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_ReadLutInfoFile(ptr, DateiPfad, infoLut);
 
             if (res == 0)
             {

@@ -1272,7 +1272,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            int result = DRAVANIA_NativeFunctions.SR_API_ReadLutInfoFile(cdPtr, DateiPfad, pointerToInfoLut);
+            int result = DRAVANIA_NativeFunctions.SR_API_ReadLutInfoFile(cdPtr, DateiPfad, infoLut);
             if (result == 0)
             {
                 return 0;
