@@ -245,7 +245,7 @@ namespace SyreLor
         // Create new camdesc and return its sensor id
         public static int connectSensor(string name, string ipAdr, ushort port)
         {
-            if(m_camDescPtrs != null && m_camDescPtrs.Count == 5)
+            if(m_camDescPtrs != null && m_camDescPtrs.Count == 5 && !m_camDescPtrs.Contains(System.IntPtr.Zero))
             {
                 return -1002;
             }
@@ -256,24 +256,31 @@ namespace SyreLor
                 System.IntPtr ptr = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(camd) );
 
                 camd.IPAdr = ipAdr;
-                if (sensorId == -1)
+                camd.name = name;
+                camd.cam_index = sensorId > 99 ? sensorId - 100 : m_camDescPtrs.IndexOf(System.IntPtr.Zero); // a known sensor keeps its index, a new one takes a free one
+                if (camd.cam_index == -1)
                 {
-                    camd.name = name;
                     camd.cam_index = m_camDescPtrs.Count;
                 }
                 camd.portnum = port;
 
                 System.Runtime.InteropServices.Marshal.StructureToPtr(camd, ptr, false); // marshall back
+                if (sensorId > 99)
+                {
+                    disconnectSensor(name); // the known sensor moves to the new address
+                }
                 int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_StartCameraConnectionManagement(ptr);
                 
                 if (res == 0)
                 {
-                    if (sensorId == -1)
+                    while (m_camDescPtrs.Count <= camd.cam_index)
                     {
-                        m_camDescPtrs.Add(ptr);
+                        m_camDescPtrs.Add(System.IntPtr.Zero);
                     }
+                    m_camDescPtrs[camd.cam_index] = ptr;
                     return camd.cam_index;
                 }
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
                 if(res < 0)
                 {
                     return res;
@@ -290,7 +297,7 @@ namespace SyreLor
             if (m_camDescPtrs != null)
             {
                 JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
-                foreach (System.IntPtr ptr in m_camDescPtrs)
+                foreach (System.IntPtr ptr in m_camDescPtrs.Where(p => p != System.IntPtr.Zero))
                 {
                     camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(ptr, typeof(JalteVan.CAMDESC));
 
@@ -300,7 +307,12 @@ namespace SyreLor
                         if (res == 0)
                         {
                             int id = camd.cam_index;
-                            m_camDescPtrs.Remove(ptr);
+                            m_camDescPtrs[id] = System.IntPtr.Zero; // the other sensors keep their index, which is their id
+                            System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
+                            while (m_camDescPtrs.Count > 0 && m_camDescPtrs[m_camDescPtrs.Count - 1] == System.IntPtr.Zero)
+                            {
+                                m_camDescPtrs.RemoveAt(m_camDescPtrs.Count - 1);
+                            }
                             return id;
                         }
                         if(res < 0)
@@ -325,7 +337,7 @@ namespace SyreLor
             if (m_camDescPtrs != null)
             {
                 JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
-                foreach (System.IntPtr ptr in m_camDescPtrs)
+                foreach (System.IntPtr ptr in m_camDescPtrs.Where(p => p != System.IntPtr.Zero))
                 {
                     camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(ptr, typeof(JalteVan.CAMDESC));
 
@@ -382,6 +394,15 @@ namespace SyreLor
             return System.IntPtr.Zero;
         }
 
+        // Frees the native buffers of a call
+        private static void freeBuffers(params System.IntPtr[] buffers)
+        {
+            foreach (System.IntPtr buffer in buffers)
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
+            }
+        }
+
         // Read camera parameters from file
         public static int readCamParsFromFile(string filename)
         {
@@ -434,6 +455,7 @@ namespace SyreLor
             byte[] byteArray = new byte[6];
             System.Runtime.InteropServices.Marshal.Copy(mac, byteArray, 0, 6);
             macAdr = System.BitConverter.ToString(byteArray);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(mac);
             return res;
         }
 
@@ -448,8 +470,9 @@ namespace SyreLor
             System.IntPtr serPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(byte) * 5);
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetSerial(ptr, serPtr);
             byte[] byteArray = new byte[6];
-            System.Runtime.InteropServices.Marshal.Copy(serPtr, byteArray, 0, 6);
+            System.Runtime.InteropServices.Marshal.Copy(serPtr, byteArray, 0, 5);
             serial = byteArray[0].ToString() + "-" + byteArray[1].ToString() + "-" + byteArray[2].ToString() + "-" + byteArray[3].ToString() + "-" + byteArray[4].ToString();
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(serPtr);
 
             return res;
         }
@@ -467,6 +490,7 @@ namespace SyreLor
 
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetCamVersions(ptr, sw, hw);
             swVersion = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(sw);
+            freeBuffers(sw, hw);
 
             return res;
         }
@@ -484,6 +508,7 @@ namespace SyreLor
 
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetCamVersions(ptr, sw, hw);
             hwVersion = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(hw);
+            freeBuffers(sw, hw);
 
             return res;
         }
@@ -491,14 +516,15 @@ namespace SyreLor
         // Retrieve sensor type
         public static int getSensorType(int sensorId, ref string partNumber)
         {
-            System.IntPtr part = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
             System.IntPtr ptr = getCamdescFromId(sensorId);
             if (ptr == System.IntPtr.Zero)
             {
                 return -1;
             }
+            System.IntPtr part = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetSensorType(ptr, part);
             partNumber = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(part);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(part);
 
             return res;
         }
@@ -523,8 +549,10 @@ namespace SyreLor
                 System.Runtime.InteropServices.Marshal.Copy(h, heightptr, 0, sizeof(int));
                 width = System.BitConverter.ToInt32(widthptr, 0);
                 height = System.BitConverter.ToInt32(heightptr, 0);
+                freeBuffers(w, h);
                 return 0;
             }
+            freeBuffers(w, h);
             return res;
         }
 
@@ -548,8 +576,10 @@ namespace SyreLor
                 System.Runtime.InteropServices.Marshal.Copy(y, centerYptr, 0, sizeof(int));
                 centerX = System.BitConverter.ToInt32(centerXptr, 0);
                 centerY = System.BitConverter.ToInt32(centerYptr, 0);
+                freeBuffers(x, y);
                 return 0;
             }
+            freeBuffers(x, y);
             return res;
         }
 
@@ -599,9 +629,11 @@ namespace SyreLor
                 byte[] value = new byte[sizeof(int)];
                 System.Runtime.InteropServices.Marshal.Copy(inputVal, value, 0, sizeof(int));
                 val = System.BitConverter.ToInt32(value, 0);
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(inputVal);
                 return 0;
             }
 
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(inputVal);
             return res;
         }
 
@@ -648,15 +680,16 @@ namespace SyreLor
         private static int setReadInput(int sensorId, ref int active, ref int condition)
         {
             System.IntPtr ptr = getCamdescFromId(sensorId);
-            System.IntPtr act = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
-            System.IntPtr cond = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
-            act = (System.IntPtr)active;
-            cond = (System.IntPtr)condition;
             if (ptr == System.IntPtr.Zero)
             {
                 return -1;
             }
+            System.IntPtr act = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr cond = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.Runtime.InteropServices.Marshal.WriteInt32(act, active);
+            System.Runtime.InteropServices.Marshal.WriteInt32(cond, condition);
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetReadInput(ptr, 0, act, cond);
+            freeBuffers(act, cond);
 
             if (res == 0)
             { return 0; }
@@ -667,16 +700,16 @@ namespace SyreLor
         public static int getImager(int sensorId, ref int startx, ref int starty, ref int width, ref int height, ref int gainEnable, ref int gain)
         {
             System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
             System.IntPtr sx = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
             System.IntPtr sy = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
             System.IntPtr w = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
             System.IntPtr h = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
             System.IntPtr ge = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
             System.IntPtr gv = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
-            if (ptr == System.IntPtr.Zero)
-            {
-                return -1;
-            }
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetImager(ptr, 0, sx, sy, w, h, ge, gv);
             if (res == 0)
             {
@@ -700,9 +733,11 @@ namespace SyreLor
                 height = System.BitConverter.ToInt32(heightptr, 0);
                 gainEnable = System.BitConverter.ToInt32(gainenableptr, 0);
                 gain = System.BitConverter.ToInt32(gainvalueptr, 0);
+                freeBuffers(sx, sy, w, h, ge, gv);
 
                 return 0;
             }
+            freeBuffers(sx, sy, w, h, ge, gv);
             return res;
         }
 
@@ -710,13 +745,13 @@ namespace SyreLor
         public static int getExposure(int sensorId, ref int enableDoubleExpo, ref int expo_small, ref int expo_large)
         {
             System.IntPtr ptr = getCamdescFromId(sensorId);
-            System.IntPtr expos = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
-            System.IntPtr expol = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
-            System.IntPtr ede = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
             if (ptr == System.IntPtr.Zero)
             {
                 return -1;
             }
+            System.IntPtr expos = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr expol = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr ede = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetExposure(ptr, 0, ede, expos, expol);
             if (res == 0)
             {
@@ -731,9 +766,11 @@ namespace SyreLor
                 expo_small = System.BitConverter.ToInt32(expotimSptr, 0);
                 expo_large = System.BitConverter.ToInt32(expotimLptr, 0);
                 enableDoubleExpo = System.BitConverter.ToInt32(expodouptr, 0);
+                freeBuffers(expos, expol, ede);
 
                 return 0;
             }
+            freeBuffers(expos, expol, ede);
             return res;
         }
 
@@ -741,6 +778,10 @@ namespace SyreLor
         public static int getTrigger(int sensorId, ref int mode, ref int source, ref int edge, ref int outputselect, ref int trigfrq, ref int trigcnt, ref int trigoffset)
         {
             System.IntPtr ptr = getCamdescFromId(sensorId);
+            if (ptr == System.IntPtr.Zero)
+            {
+                return -1;
+            }
             System.IntPtr m = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
             System.IntPtr s = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
             System.IntPtr e = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
@@ -749,10 +790,6 @@ namespace SyreLor
             System.IntPtr tc = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
             System.IntPtr to = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
 
-            if (ptr == System.IntPtr.Zero)
-            {
-                return -1;
-            }
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetTrigger(ptr, 0, m, s, e, os, tf, tc, to);
             if (res == 0)
             {
@@ -779,9 +816,11 @@ namespace SyreLor
                 trigfrq = System.BitConverter.ToInt32(freqPtr, 0);
                 trigcnt = System.BitConverter.ToInt32(cntPtr, 0);
                 trigoffset = System.BitConverter.ToInt32(offsetPtr, 0);
+                freeBuffers(m, s, e, os, tf, tc, to);
 
                 return 0;
             }
+            freeBuffers(m, s, e, os, tf, tc, to);
             return res;
         }
 
@@ -801,14 +840,14 @@ namespace SyreLor
         // Calculate world coordinates from a profile
         public static int createWorldData(int sensorId, int startX, int width, System.IntPtr profil, ref DRAVANIA.SR_3DPOINT[] world)
         {
-            DRAVANIA.SR_3DPOINT pt_tmp = new DRAVANIA.SR_3DPOINT();
-            System.IntPtr tmp = System.Runtime.InteropServices.Marshal.AllocHGlobal(width * System.Runtime.InteropServices.Marshal.SizeOf(pt_tmp));
-            System.Runtime.InteropServices.Marshal.StructureToPtr(pt_tmp, tmp, false);
             System.IntPtr ptr = getCamdescFromId(sensorId);
             if (ptr == System.IntPtr.Zero)
             {
                 return -1;
             }
+            DRAVANIA.SR_3DPOINT pt_tmp = new DRAVANIA.SR_3DPOINT();
+            System.IntPtr tmp = System.Runtime.InteropServices.Marshal.AllocHGlobal(width * System.Runtime.InteropServices.Marshal.SizeOf(pt_tmp));
+            System.Runtime.InteropServices.Marshal.StructureToPtr(pt_tmp, tmp, false);
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_CreateWorldData(ptr, startX, width, profil, tmp);
             if (res == 0)
             {
@@ -816,8 +855,10 @@ namespace SyreLor
                 {
                     world[i] = (SR_3DPOINT)Marshal.PtrToStructure(tmp + i * Marshal.SizeOf(pt_tmp), typeof(SR_3DPOINT));
                 }
+                Marshal.FreeHGlobal(tmp);
                 return 0;
             }
+            Marshal.FreeHGlobal(tmp);
             return res;
         }
 
@@ -845,8 +886,10 @@ namespace SyreLor
                     Marshal.Copy(zScalPtr, zS, 0, len);
                     Marshal.Copy(iScalPtr, iS, 0, len);
                 }
+                freeBuffers(tmp, pt2, iScalPtr, zScalPtr);
                 return 0;
             }
+            freeBuffers(tmp, pt2, iScalPtr, zScalPtr);
             return res;
         }
 
@@ -854,33 +897,35 @@ namespace SyreLor
         public static int WorldToImage(int sensorId, ref DRAVANIA.SR_3DPOINT point, ref int imgX, ref int imgY)
         {
             System.IntPtr ptr = getCamdescFromId(sensorId);
-            System.IntPtr pointer = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(point));
-            System.Runtime.InteropServices.Marshal.StructureToPtr(point, pointer, false); // marshall back
-            System.IntPtr x = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
-            System.IntPtr y = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
             if (ptr == System.IntPtr.Zero)
             {
                 return -1;
             }
+            System.IntPtr pointer = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(point));
+            System.Runtime.InteropServices.Marshal.StructureToPtr(point, pointer, false); // marshall back
+            System.IntPtr x = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr y = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
             
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_WorldToImage(ptr, pointer, x, y);
             imgX = System.Runtime.InteropServices.Marshal.ReadInt32(x);
             imgY = System.Runtime.InteropServices.Marshal.ReadInt32(y);
+            freeBuffers(pointer, x, y);
             return res;
         }
 
         // Read LUT info file
         public static int readLutInfoFile(int sensorId, System.IntPtr DateiPfad, System.IntPtr infoLut)
         {
-            System.IntPtr pLut = System.Runtime.InteropServices.Marshal.AllocHGlobal(2048);
-            byte[] dLut = Enumerable.Repeat((byte)36, 2048).ToArray();
-            System.Runtime.InteropServices.Marshal.Copy(dLut, 0, pLut, 2048);
             System.IntPtr ptr = getCamdescFromId(sensorId);
             if (ptr == System.IntPtr.Zero)
             {
                 return -1;
             }
+            System.IntPtr pLut = System.Runtime.InteropServices.Marshal.AllocHGlobal(2048);
+            byte[] dLut = Enumerable.Repeat((byte)36, 2048).ToArray();
+            System.Runtime.InteropServices.Marshal.Copy(dLut, 0, pLut, 2048);
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_ReadLutInfoFile(ptr, DateiPfad, infoLut);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(pLut);
 
             if (res == 0)
             {
@@ -892,14 +937,15 @@ namespace SyreLor
         // Load LUT from file
         public static int loadLutFromFile(int sensorId, string DateiPfad)
         {
-            System.IntPtr filename = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateiPfad);
-            System.IntPtr info = System.Runtime.InteropServices.Marshal.AllocHGlobal(1024);
             System.IntPtr ptr = getCamdescFromId(sensorId);
             if (ptr == System.IntPtr.Zero)
             {
                 return -1;
             }
+            System.IntPtr filename = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(DateiPfad);
+            System.IntPtr info = System.Runtime.InteropServices.Marshal.AllocHGlobal(1024);
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_LoadLutFromFile(ptr, filename, info);
+            freeBuffers(filename, info);
             return res;
         }
 
@@ -954,16 +1000,17 @@ namespace SyreLor
         public static int GetParamProfile(int sensorId, ref int packetSize, ref int numOfProfiles)
         {
             System.IntPtr ptr = getCamdescFromId(sensorId);
-            System.IntPtr packs = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
-            System.IntPtr nums = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
             if (ptr == System.IntPtr.Zero)
             {
                 return -1;
             }
+            System.IntPtr packs = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+            System.IntPtr nums = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
 
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetParamProfile(ptr, 0, packs, nums);
             packetSize = System.Runtime.InteropServices.Marshal.ReadInt32(packs);
             numOfProfiles = System.Runtime.InteropServices.Marshal.ReadInt32(nums);
+            freeBuffers(packs, nums);
             return res;
         }
 
@@ -984,14 +1031,15 @@ namespace SyreLor
         public static int getSensorName(int sensorId, ref string productName)
         {
             System.IntPtr ptr = getCamdescFromId(sensorId);
-            System.IntPtr prodName = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
             if (ptr == System.IntPtr.Zero)
             {
                 return -1;
             }
+            System.IntPtr prodName = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetSensorName(ptr, prodName);
 
             productName = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(prodName);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(prodName);
             return res;
         }
 
@@ -1001,7 +1049,7 @@ namespace SyreLor
             if (m_camDescPtrs != null)
             {
                 JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != System.IntPtr.Zero)
                 {
                     camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
 
@@ -1018,7 +1066,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != System.IntPtr.Zero)
                 {
                     camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
                     if (camd.name != null)
@@ -1042,7 +1090,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != System.IntPtr.Zero)
                 {
                     camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
                     if (camd.IPAdr != null)
@@ -1066,7 +1114,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != System.IntPtr.Zero)
                 {
                     camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
                     return camd.portnum;
@@ -1082,7 +1130,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != System.IntPtr.Zero)
                 {
                     camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
                     return camd.connectionstate;
@@ -1098,7 +1146,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != System.IntPtr.Zero)
                 {
                     camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
                     return camd.laser_status;
@@ -1114,7 +1162,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != System.IntPtr.Zero)
                 {
                     camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
                     return camd.laserlight;
@@ -1130,7 +1178,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != System.IntPtr.Zero)
                 {
                     camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
                     return camd.fps;
@@ -1146,7 +1194,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != System.IntPtr.Zero)
                 {
                     camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
                     return camd.tps;
@@ -1162,7 +1210,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != System.IntPtr.Zero)
                 {
                     camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
                     return camd.Temp;
@@ -1178,7 +1226,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != System.IntPtr.Zero)
                 {
                     camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(m_camDescPtrs[sensorId], typeof(JalteVan.CAMDESC));
                     return camd.running;
