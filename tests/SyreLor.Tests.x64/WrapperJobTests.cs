@@ -41,6 +41,22 @@ namespace SyreLor.Tests
             Assert.Equal(id, DRAVANIA.disconnectSensor(Name));
             Assert.Contains(Messages(), m => m.SensorId == id && m.Type == C.MSGTYPE_CONNECTION && m.Data1 == C.CAMERA_DISCONNECTED);
             Assert.Equal(-1, DRAVANIA.getConnectionState(id));
+
+            // disconnecting a sensor that is not the last: the others keep their ids, a new one takes the free id
+            Assert.Equal((0, 1), (Connect("Sensor1"), Connect("Sensor2")));
+            Assert.Equal(0, DRAVANIA.disconnectSensor("Sensor1"));
+            Assert.Equal(0, DRAVANIA.getName(1, ref name));
+            Assert.Equal("Sensor2", name);
+            Assert.Equal(0, Connect("Sensor3"));
+            Assert.Equal((0, 1), (DRAVANIA.getCamIndex(0), DRAVANIA.getCamIndex(1)));
+
+            // a known name at another address: that sensor, moved there
+            Assert.Equal(1, DRAVANIA.connectSensor("Sensor2", "127.0.0.2", 41));
+            Assert.Equal(0, DRAVANIA.getIp(1, ref ip));
+            Assert.Equal(("127.0.0.2", 41), (ip, DRAVANIA.getPortNum(1)));
+            Assert.Equal(C.STATE_CAMERA_CONNECTED, DRAVANIA.getConnectionState(1));
+            Assert.Equal(new[] { C.CAMERA_DISCONNECTED, C.CAMERA_CONNECTED },
+                Messages().Where(m => m.SensorId == 1 && m.Type == C.MSGTYPE_CONNECTION).Select(m => m.Data1).TakeLast(2));
         }
 
         [Fact]

@@ -312,7 +312,7 @@ namespace SyreLor
         /// <returns> ID of new created connection. Negative value means error occured</returns>
         public static int connectSensor(String name, String ipAdr, UInt16 port )
         {
-            if (m_camDescPtrs != null && m_camDescPtrs.Count == 5)
+            if (m_camDescPtrs != null && m_camDescPtrs.Count == 5 && !m_camDescPtrs.Contains(IntPtr.Zero))
             {
                 return -1002;
             }
@@ -325,29 +325,37 @@ namespace SyreLor
 
                 tCamDesc cdPtr = Marshal.AllocHGlobal(Marshal.SizeOf(cd));
                 cd.IPAdr      = ipAdr;
-                if (camSystemId == -1)
+                cd.name = name;
+                cd.cam_index = camSystemId > 99 ? camSystemId - 100 : m_camDescPtrs.IndexOf(IntPtr.Zero); // a known sensor keeps its index, a new one takes a free one
+                if (cd.cam_index == -1)
                 {
-                    cd.name = name;
                     cd.cam_index = m_camDescPtrs.Count;
                 }
                 cd.portnum = port;
 
                 Marshal.StructureToPtr(cd, cdPtr, false);
 
+                if (camSystemId > 99)
+                {
+                    disconnectSensor(name); // the known sensor moves to the new address
+                }
                 int res = DRAVANIA_NativeFunctions.SR_API_StartCameraConnectionManagement(cdPtr);
 
                 if (res == 0)
                 {
-                    if ( camSystemId == -1 )
-                        m_camDescPtrs.Add(cdPtr);
+                    while (m_camDescPtrs.Count <= cd.cam_index)
+                        m_camDescPtrs.Add(IntPtr.Zero);
+                    m_camDescPtrs[cd.cam_index] = cdPtr;
                     return cd.cam_index; 
                 }
                 else if (res < 0)
                 {
+                    Marshal.FreeHGlobal(cdPtr);
                     return res;
                 }
                 else
                 {
+                    Marshal.FreeHGlobal(cdPtr);
                     return -5;
                 }
 
@@ -370,7 +378,7 @@ namespace SyreLor
             if (m_camDescPtrs != null)
             {
                 CAMDESC hCamDescription = new CAMDESC();
-                foreach (IntPtr camDescPtr in m_camDescPtrs)
+                foreach (IntPtr camDescPtr in m_camDescPtrs.Where(p => p != IntPtr.Zero))
                 {
                     hCamDescription = (CAMDESC)Marshal.PtrToStructure(camDescPtr, typeof(CAMDESC));
                     if (hCamDescription.name == sensorName )
@@ -379,7 +387,12 @@ namespace SyreLor
                         if (res == 0)
                         {
                             int ident = hCamDescription.cam_index;
-                            m_camDescPtrs.Remove(camDescPtr);
+                            m_camDescPtrs[ident] = IntPtr.Zero; // the other sensors keep their index, which is their ID
+                            Marshal.FreeHGlobal(camDescPtr);
+                            while (m_camDescPtrs.Count > 0 && m_camDescPtrs[m_camDescPtrs.Count - 1] == IntPtr.Zero)
+                            {
+                                m_camDescPtrs.RemoveAt(m_camDescPtrs.Count - 1);
+                            }
                             return ident;
                         }
                         else if (res < 0)
@@ -442,7 +455,7 @@ namespace SyreLor
             if (m_camDescPtrs != null)
             {
                 CAMDESC hCamDescription = new CAMDESC();
-                foreach (IntPtr camDescPtr in m_camDescPtrs)
+                foreach (IntPtr camDescPtr in m_camDescPtrs.Where(p => p != IntPtr.Zero))
                 {
                     hCamDescription = (CAMDESC)Marshal.PtrToStructure(camDescPtr, typeof(CAMDESC));
                     if (hCamDescription.name == sensorName )
@@ -486,6 +499,18 @@ namespace SyreLor
                 }
             }
             return IntPtr.Zero;
+        }
+
+        /// <summary>
+        /// Frees the native buffers of a call.
+        /// </summary>
+        /// <param name="buffers"></param>
+        private static void freeBuffers(params IntPtr[] buffers)
+        {
+            foreach (IntPtr buffer in buffers)
+            {
+                Marshal.FreeHGlobal(buffer);
+            }
         }
 
         #endregion
@@ -566,18 +591,19 @@ namespace SyreLor
         public static SR_Result getMACAdr(int sensorId, ref string macAdr)
         {
             IntPtr cdPtr = getCamdescFromId(sensorId);
-            IntPtr pointerToMACAdr = Marshal.AllocHGlobal(6);
-
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
             }
+            IntPtr pointerToMACAdr = Marshal.AllocHGlobal(6);
+
             int result = DRAVANIA_NativeFunctions.SR_API_GetMACAdr(cdPtr, pointerToMACAdr);
 
             byte[] bytes = new byte[6];
             Marshal.Copy(pointerToMACAdr, bytes, 0, 6);
 
             macAdr = System.BitConverter.ToString(bytes);
+            Marshal.FreeHGlobal(pointerToMACAdr);
 
             return result;
         }
@@ -591,18 +617,19 @@ namespace SyreLor
         public static SR_Result getSerial(int sensorId, ref string serial)
         {
             IntPtr cdPtr = getCamdescFromId(sensorId);
-            IntPtr pointerToSerial = Marshal.AllocHGlobal(5);
-
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
             }
+            IntPtr pointerToSerial = Marshal.AllocHGlobal(5);
+
             int result = DRAVANIA_NativeFunctions.SR_API_GetSerial(cdPtr, pointerToSerial);
 
             byte[] bytes = new byte[6];
-            Marshal.Copy(pointerToSerial, bytes, 0, 6);
+            Marshal.Copy(pointerToSerial, bytes, 0, 5);
 
             serial = bytes[0].ToString() + "-" + bytes[1].ToString() + "-" + bytes[2].ToString() + "-" + bytes[3].ToString() + "-" + bytes[4].ToString();
+            Marshal.FreeHGlobal(pointerToSerial);
 
             return result;
         }
@@ -616,16 +643,17 @@ namespace SyreLor
         public static SR_Result getSwVersion(int sensorId, ref string swVersion)
         {
             IntPtr cdPtr = getCamdescFromId(sensorId);
-            IntPtr pSwVersion = Marshal.AllocHGlobal(64);
-            IntPtr pHwVersion = Marshal.AllocHGlobal(64);
-
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
             }
+            IntPtr pSwVersion = Marshal.AllocHGlobal(64);
+            IntPtr pHwVersion = Marshal.AllocHGlobal(64);
+
             int result = DRAVANIA_NativeFunctions.SR_API_GetCamVersions(cdPtr, pSwVersion, pHwVersion);
 
             swVersion = Marshal.PtrToStringAnsi(pSwVersion);
+            freeBuffers(pSwVersion, pHwVersion);
 
             return result;
         }
@@ -639,16 +667,17 @@ namespace SyreLor
         public static SR_Result getHwVersion(int sensorId, ref string hwVersion)
         {
             IntPtr cdPtr = getCamdescFromId(sensorId);
-            IntPtr pSwVersion = Marshal.AllocHGlobal(64);
-            IntPtr pHwVersion = Marshal.AllocHGlobal(64);
-
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
             }
+            IntPtr pSwVersion = Marshal.AllocHGlobal(64);
+            IntPtr pHwVersion = Marshal.AllocHGlobal(64);
+
             int result = DRAVANIA_NativeFunctions.SR_API_GetCamVersions(cdPtr, pSwVersion, pHwVersion);
 
             hwVersion = Marshal.PtrToStringAnsi(pHwVersion);
+            freeBuffers(pSwVersion, pHwVersion);
 
             return result;
         }
@@ -661,15 +690,16 @@ namespace SyreLor
         /// <returns></returns>
         public static SR_Result getSensorType(int sensorId, ref string partNumber)
         {
-            IntPtr pSensorType = Marshal.AllocHGlobal(64);
             IntPtr cdPtr = getCamdescFromId(sensorId);
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
             }
+            IntPtr pSensorType = Marshal.AllocHGlobal(64);
             int result = DRAVANIA_NativeFunctions.SR_API_GetSensorType(cdPtr, pSensorType);
 
             partNumber = Marshal.PtrToStringAnsi(pSensorType);
+            Marshal.FreeHGlobal(pSensorType);
 
             return result;
         }
@@ -684,12 +714,12 @@ namespace SyreLor
         public static SR_Result getSensorSize(int sensorId, ref int width, ref int height)
         {
             IntPtr cdPtr = getCamdescFromId(sensorId);
-            IntPtr pHeight = Marshal.AllocHGlobal(4);
-            IntPtr pWidth = Marshal.AllocHGlobal(4);
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
             }
+            IntPtr pHeight = Marshal.AllocHGlobal(4);
+            IntPtr pWidth = Marshal.AllocHGlobal(4);
             int result = DRAVANIA_NativeFunctions.SR_API_GetSensorSize(cdPtr, pHeight, pWidth);
             if (result == 0)
             {
@@ -702,9 +732,11 @@ namespace SyreLor
 
                 width = BitConverter.ToInt32(byHeight, 0);
                 height = BitConverter.ToInt32(byWidth, 0);
+                freeBuffers(pHeight, pWidth);
 
                 return 0;
             }
+            freeBuffers(pHeight, pWidth);
             return result;
 
         }
@@ -719,12 +751,12 @@ namespace SyreLor
         public static SR_Result getSensorCenterPosition(int sensorId, ref int centerX, ref int centerY)
         {
             IntPtr cdPtr = getCamdescFromId(sensorId);
-            IntPtr pHeight = Marshal.AllocHGlobal(4);
-            IntPtr pWidth = Marshal.AllocHGlobal(4);
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
             }
+            IntPtr pHeight = Marshal.AllocHGlobal(4);
+            IntPtr pWidth = Marshal.AllocHGlobal(4);
             int result = DRAVANIA_NativeFunctions.SR_API_GetSensorCenterPosition(cdPtr, pHeight, pWidth);
             if (result == 0)
             {
@@ -736,9 +768,11 @@ namespace SyreLor
 
                 centerX = BitConverter.ToInt32(byHeight, 0);
                 centerY = BitConverter.ToInt32(byWidth, 0);
+                freeBuffers(pHeight, pWidth);
                 return 0;
 
             }
+            freeBuffers(pHeight, pWidth);
             return result;
         }
 
@@ -792,11 +826,11 @@ namespace SyreLor
         public static SR_Result getInput(int sensorId, int channel, ref int val)
         {
             IntPtr cdPtr = getCamdescFromId(sensorId);
-            IntPtr pointerTOval = Marshal.AllocHGlobal(4);
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
             }
+            IntPtr pointerTOval = Marshal.AllocHGlobal(4);
             int result = DRAVANIA_NativeFunctions.SR_API_GetInput(cdPtr, channel, pointerTOval);
             if (result == 0)
             {
@@ -804,9 +838,11 @@ namespace SyreLor
                 byte[] byVal = new byte[4];
                 Marshal.Copy(pointerTOval, byVal, 0, 4);
                 val = BitConverter.ToInt32(byVal, 0);
+                Marshal.FreeHGlobal(pointerTOval);
                 return 0;
 
             }
+            Marshal.FreeHGlobal(pointerTOval);
             return result;
 
         }
@@ -893,17 +929,18 @@ namespace SyreLor
         private static SR_Result setReadInput(int sensorId, ref int active, ref int condition)
         {
             IntPtr cdPtr = getCamdescFromId(sensorId);
-            IntPtr pointerToActive = Marshal.AllocHGlobal(4);
-            IntPtr pointerToCondition = Marshal.AllocHGlobal(4);
-
-            pointerToActive = (IntPtr)active;
-            pointerToCondition = (IntPtr)condition;
-
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
             }
+            IntPtr pointerToActive = Marshal.AllocHGlobal(4);
+            IntPtr pointerToCondition = Marshal.AllocHGlobal(4);
+
+            Marshal.WriteInt32(pointerToActive, active);
+            Marshal.WriteInt32(pointerToCondition, condition);
+
             int result = DRAVANIA_NativeFunctions.SR_API_SetReadInput(cdPtr, 0, pointerToActive, pointerToCondition);
+            freeBuffers(pointerToActive, pointerToCondition);
             if (result == 0)
             {
                 return 0;
@@ -929,16 +966,16 @@ namespace SyreLor
         public static SR_Result getImager(int sensorId, ref int startx, ref int starty, ref int width, ref int height, ref int gainEnable, ref int gain)
         {
             IntPtr cdPtr = getCamdescFromId(sensorId);
+            if (cdPtr == IntPtr.Zero)
+            {
+                return -1;
+            }
             IntPtr pointerToStartx = Marshal.AllocHGlobal(4);
             IntPtr pointerToStarty = Marshal.AllocHGlobal(4);
             IntPtr pointerToWidth = Marshal.AllocHGlobal(4);
             IntPtr pointerToHeight = Marshal.AllocHGlobal(4);
             IntPtr pointerToGainenable = Marshal.AllocHGlobal(4);
             IntPtr pointerToGain = Marshal.AllocHGlobal(4);
-            if (cdPtr == IntPtr.Zero)
-            {
-                return -1;
-            }
             int result = DRAVANIA_NativeFunctions.SR_API_GetImager(cdPtr, 0, pointerToStartx, pointerToStarty, pointerToWidth, pointerToHeight, pointerToGainenable, pointerToGain);
             if (result == 0)
             {
@@ -962,11 +999,15 @@ namespace SyreLor
                 height    = BitConverter.ToInt32(byHeight, 0);
                 gainEnable = BitConverter.ToInt32(byGainenable, 0);
                 gain      = BitConverter.ToInt32(byGain, 0);
+                freeBuffers(pointerToStartx, pointerToStarty, pointerToWidth, pointerToHeight, pointerToGainenable, pointerToGain);
                 return 0;
 
             }
             else
+            {
+                freeBuffers(pointerToStartx, pointerToStarty, pointerToWidth, pointerToHeight, pointerToGainenable, pointerToGain);
                 return result;
+            }
         }
 
         /// <summary>
@@ -980,13 +1021,13 @@ namespace SyreLor
         public static SR_Result getExposure(int sensorId, ref int enableDoubleExpo, ref int expo_small, ref int expo_large)
         {
             IntPtr cdPtr = getCamdescFromId(sensorId);
-            IntPtr pointerToExpSmall = Marshal.AllocHGlobal(4);
-            IntPtr pointerToExpLarge = Marshal.AllocHGlobal(4);
-            IntPtr pointerToEnableDoubleExpo = Marshal.AllocHGlobal(4);
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
             }
+            IntPtr pointerToExpSmall = Marshal.AllocHGlobal(4);
+            IntPtr pointerToExpLarge = Marshal.AllocHGlobal(4);
+            IntPtr pointerToEnableDoubleExpo = Marshal.AllocHGlobal(4);
             int result = DRAVANIA_NativeFunctions.SR_API_GetExposure(cdPtr, 0, pointerToEnableDoubleExpo, pointerToExpSmall, pointerToExpLarge);
             if (result == 0)
             {
@@ -1001,12 +1042,16 @@ namespace SyreLor
                 expo_small = BitConverter.ToInt32(byExpSmall, 0);
                 expo_large = BitConverter.ToInt32(byExpLarge, 0);
                 enableDoubleExpo = BitConverter.ToInt32(byEnableDoubleExpo, 0);
+                freeBuffers(pointerToExpSmall, pointerToExpLarge, pointerToEnableDoubleExpo);
 
                 return 0;
 
             }
             else
+            {
+                freeBuffers(pointerToExpSmall, pointerToExpLarge, pointerToEnableDoubleExpo);
                 return result;
+            }
 
         }
 
@@ -1026,6 +1071,10 @@ namespace SyreLor
         public static SR_Result getTrigger(int sensorId, ref int mode, ref int source, ref int edge, ref int outputselect, ref int trigfrq, ref int trigcnt, ref int trigoffset)
         {
             IntPtr cdPtr = getCamdescFromId(sensorId);
+            if (cdPtr == IntPtr.Zero)
+            {
+                return -1;
+            }
             IntPtr pointerTomode = Marshal.AllocHGlobal(4);
             IntPtr pointerTosource = Marshal.AllocHGlobal(4);
             IntPtr pointerToedge = Marshal.AllocHGlobal(4);
@@ -1033,10 +1082,6 @@ namespace SyreLor
             IntPtr pointerTotrigfrq = Marshal.AllocHGlobal(4);
             IntPtr pointerTotrigcnt = Marshal.AllocHGlobal(4);
             IntPtr pointerTotrigoffset = Marshal.AllocHGlobal(4);
-            if (cdPtr == IntPtr.Zero)
-            {
-                return -1;
-            }
             int result = DRAVANIA_NativeFunctions.SR_API_GetTrigger(cdPtr, 0, pointerTomode, pointerTosource, pointerToedge, pointerTooutputselect, pointerTotrigfrq, pointerTotrigcnt, pointerTotrigoffset);
             if (result == 0)
             {
@@ -1063,11 +1108,15 @@ namespace SyreLor
                 trigfrq = BitConverter.ToInt32(byTrigFrq, 0);
                 trigcnt = BitConverter.ToInt32(byTrigCnt, 0);
                 trigoffset = BitConverter.ToInt32(byTrigOffset, 0);
+                freeBuffers(pointerTomode, pointerTosource, pointerToedge, pointerTooutputselect, pointerTotrigfrq, pointerTotrigcnt, pointerTotrigoffset);
                 return 0;
 
             }
             else
+            {
+                freeBuffers(pointerTomode, pointerTosource, pointerToedge, pointerTooutputselect, pointerTotrigfrq, pointerTotrigcnt, pointerTotrigoffset);
                 return result;
+            }
 
         }
 
@@ -1159,14 +1208,14 @@ namespace SyreLor
         /// <returns></returns>
         public static SR_Result createWorldData(int sensorId, int startX, int width, IntPtr profil, ref SR_3DPOINT[] world)
         {
-            SR_3DPOINT m_world = new SR_3DPOINT();
-            IntPtr m_pWorld = Marshal.AllocHGlobal(width * Marshal.SizeOf(m_world));
-            Marshal.StructureToPtr(m_world, m_pWorld, false);
             IntPtr cdPtr = getCamdescFromId(sensorId);
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
             }
+            SR_3DPOINT m_world = new SR_3DPOINT();
+            IntPtr m_pWorld = Marshal.AllocHGlobal(width * Marshal.SizeOf(m_world));
+            Marshal.StructureToPtr(m_world, m_pWorld, false);
             int result = DRAVANIA_NativeFunctions.SR_API_CreateWorldData(cdPtr, startX, width, profil, m_pWorld);
             if (result == 0)
             {
@@ -1175,11 +1224,15 @@ namespace SyreLor
                 {
                     world[i] = (SR_3DPOINT)Marshal.PtrToStructure(m_pWorld + (i * Marshal.SizeOf(m_world)), typeof(SR_3DPOINT));
                 }
+                Marshal.FreeHGlobal(m_pWorld);
 
                 return 0;
             }
             else
+            {
+                Marshal.FreeHGlobal(m_pWorld);
                 return result;
+            }
 
         }
 
@@ -1219,10 +1272,14 @@ namespace SyreLor
                     Marshal.Copy(m_iS, iS, 0, len);
 
                 }
+                freeBuffers(pointerTointens, pointerToworld, m_iS, m_zS);
                 return 0;
             }
             else
+            {
+                freeBuffers(pointerTointens, pointerToworld, m_iS, m_zS);
                 return result;
+            }
         }
 
         /// <summary>
@@ -1236,17 +1293,18 @@ namespace SyreLor
         public static SR_Result WorldToImage(int sensorId, ref SR_3DPOINT point, ref int imgX, ref int imgY)
         {
             IntPtr cdPtr = getCamdescFromId(sensorId);
-            IntPtr m_point = Marshal.AllocHGlobal(Marshal.SizeOf(point));
-            Marshal.StructureToPtr(point, m_point, false);
-            IntPtr imgPointerX = Marshal.AllocHGlobal(4);
-            IntPtr imgPointerY = Marshal.AllocHGlobal(4);
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
             }
+            IntPtr m_point = Marshal.AllocHGlobal(Marshal.SizeOf(point));
+            Marshal.StructureToPtr(point, m_point, false);
+            IntPtr imgPointerX = Marshal.AllocHGlobal(4);
+            IntPtr imgPointerY = Marshal.AllocHGlobal(4);
             int result = DRAVANIA_NativeFunctions.SR_API_WorldToImage(cdPtr, m_point, imgPointerX, imgPointerY);
             imgX = Marshal.ReadInt32(imgPointerX);
             imgY = Marshal.ReadInt32(imgPointerY);
+            freeBuffers(m_point, imgPointerX, imgPointerY);
 
             return result;
         }
@@ -1263,16 +1321,17 @@ namespace SyreLor
         /// <returns></returns>
         public static SR_Result readLutInfoFile(int sensorId, IntPtr DateiPfad, IntPtr infoLut)
         {
-            IntPtr pointerToInfoLut = Marshal.AllocHGlobal(2048);
-            byte[] arrayByte = new byte[2048];
-            byte[] arrClear = Enumerable.Repeat((byte)36, 2048).ToArray();
-            Marshal.Copy(arrClear, 0, pointerToInfoLut, 2048);
             IntPtr cdPtr = getCamdescFromId(sensorId);
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
             }
+            IntPtr pointerToInfoLut = Marshal.AllocHGlobal(2048);
+            byte[] arrayByte = new byte[2048];
+            byte[] arrClear = Enumerable.Repeat((byte)36, 2048).ToArray();
+            Marshal.Copy(arrClear, 0, pointerToInfoLut, 2048);
             int result = DRAVANIA_NativeFunctions.SR_API_ReadLutInfoFile(cdPtr, DateiPfad, infoLut);
+            Marshal.FreeHGlobal(pointerToInfoLut);
             if (result == 0)
             {
                 return 0;
@@ -1292,14 +1351,15 @@ namespace SyreLor
         /// <returns></returns>
         public static SR_Result loadLutFromFile(int sensorId, string DateiPfad)
         {
-            IntPtr pointerToDateiPfad = Marshal.StringToHGlobalAnsi(DateiPfad);
-            IntPtr pointerToInfo = Marshal.AllocHGlobal(1024);
             IntPtr cdPtr = getCamdescFromId(sensorId);
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
             }
+            IntPtr pointerToDateiPfad = Marshal.StringToHGlobalAnsi(DateiPfad);
+            IntPtr pointerToInfo = Marshal.AllocHGlobal(1024);
             int result = DRAVANIA_NativeFunctions.SR_API_LoadLutFromFile(cdPtr, pointerToDateiPfad, pointerToInfo);
+            freeBuffers(pointerToDateiPfad, pointerToInfo);
             return result;
         }
 
@@ -1390,16 +1450,17 @@ namespace SyreLor
         public static SR_Result GetParamProfile(int sensorId, ref int packetSize, ref int numOfProfiles)
         {
             IntPtr cdPtr = getCamdescFromId(sensorId);
-            IntPtr pPacketsize = Marshal.AllocHGlobal(4);
-            IntPtr pNumberOfProfiles = Marshal.AllocHGlobal(4);
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
             }
+            IntPtr pPacketsize = Marshal.AllocHGlobal(4);
+            IntPtr pNumberOfProfiles = Marshal.AllocHGlobal(4);
 
             int result = DRAVANIA_NativeFunctions.SR_API_GetParamProfile(cdPtr, 0, pPacketsize, pNumberOfProfiles);
             packetSize = Marshal.ReadInt32(pPacketsize);
             numOfProfiles = Marshal.ReadInt32(pNumberOfProfiles);
+            freeBuffers(pPacketsize, pNumberOfProfiles);
 
             return result;
         }
@@ -1433,13 +1494,14 @@ namespace SyreLor
         public static SR_Result getSensorName(int sensorId, ref String productName)
         {
             IntPtr cdPtr = getCamdescFromId(sensorId);
-            IntPtr sensorName = Marshal.AllocHGlobal(64);
             if (cdPtr == IntPtr.Zero)
             {
                 return -1;
             }
+            IntPtr sensorName = Marshal.AllocHGlobal(64);
             int result = DRAVANIA_NativeFunctions.SR_API_GetSensorName(cdPtr, sensorName);
             productName = Marshal.PtrToStringAnsi(sensorName);
+            Marshal.FreeHGlobal(sensorName);
             return result;
         }
         #endregion
@@ -1458,7 +1520,7 @@ namespace SyreLor
             if (m_camDescPtrs != null)
             {
                 CAMDESC hCamDescription = new CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != IntPtr.Zero)
                 {
                     hCamDescription = (CAMDESC)Marshal.PtrToStructure(m_camDescPtrs[sensorId],
                                                                       typeof(CAMDESC));
@@ -1483,7 +1545,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 CAMDESC hCamDescription = new CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != IntPtr.Zero)
                 {
                     hCamDescription = (CAMDESC)Marshal.PtrToStructure(m_camDescPtrs[sensorId],
                                                                       typeof(CAMDESC));
@@ -1511,7 +1573,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 CAMDESC hCamDescription = new CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != IntPtr.Zero)
                 {
                     hCamDescription = (CAMDESC)Marshal.PtrToStructure(m_camDescPtrs[sensorId],
                                                                       typeof(CAMDESC));
@@ -1541,7 +1603,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 CAMDESC hCamDescription = new CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != IntPtr.Zero)
                 {
                     hCamDescription = (CAMDESC)Marshal.PtrToStructure(m_camDescPtrs[sensorId],
                                                                       typeof(CAMDESC));
@@ -1565,7 +1627,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 CAMDESC hCamDescription = new CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != IntPtr.Zero)
                 {
                     hCamDescription = (CAMDESC)Marshal.PtrToStructure(m_camDescPtrs[sensorId],
                                                                       typeof(CAMDESC));
@@ -1589,7 +1651,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 CAMDESC hCamDescription = new CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != IntPtr.Zero)
                 {
                     hCamDescription = (CAMDESC)Marshal.PtrToStructure(m_camDescPtrs[sensorId],
                                                                       typeof(CAMDESC));
@@ -1613,7 +1675,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 CAMDESC hCamDescription = new CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != IntPtr.Zero)
                 {
                     hCamDescription = (CAMDESC)Marshal.PtrToStructure(m_camDescPtrs[sensorId],
                                                                       typeof(CAMDESC));
@@ -1637,7 +1699,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 CAMDESC hCamDescription = new CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != IntPtr.Zero)
                 {
                     hCamDescription = (CAMDESC)Marshal.PtrToStructure(m_camDescPtrs[sensorId],
                                                                       typeof(CAMDESC));
@@ -1661,7 +1723,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 CAMDESC hCamDescription = new CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != IntPtr.Zero)
                 {
                     hCamDescription = (CAMDESC)Marshal.PtrToStructure(m_camDescPtrs[sensorId],
                                                                       typeof(CAMDESC));
@@ -1683,7 +1745,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 CAMDESC hCamDescription = new CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != IntPtr.Zero)
                 {
                     hCamDescription = (CAMDESC)Marshal.PtrToStructure(m_camDescPtrs[sensorId],
                                                                       typeof(CAMDESC));
@@ -1706,7 +1768,7 @@ namespace SyreLor
             if (m_camDescPtrs.Count > 0)
             {
                 CAMDESC hCamDescription = new CAMDESC();
-                if (sensorId > -1 && sensorId < m_camDescPtrs.Count)
+                if (sensorId > -1 && sensorId < m_camDescPtrs.Count && m_camDescPtrs[sensorId] != IntPtr.Zero)
                 {
                     hCamDescription = (CAMDESC)Marshal.PtrToStructure(m_camDescPtrs[sensorId],
                                                                       typeof(CAMDESC));
