@@ -28,9 +28,9 @@ namespace CSharp_UI
         string projectDir = Directory.GetParent(Directory.GetCurrentDirectory()).Parent.FullName;
 
         private static System.Windows.Controls.Image img = new System.Windows.Controls.Image();
-        public static int livWidth = 0, livHeight = 0, livStartX = 0, livValid = 0;
+        public static volatile int livWidth = 0, livHeight = 0, livStartX = 0, livValid = 0;
         public static short[] Imagedata = new short[2165760];
-        public static short[] Imagedatacp = new short[2165760];
+        public static byte[] Imagedatacp = new byte[2165760];
         public static short[] profData = new short[6020000];
         public static short[] intensData = new short[6020000];
         public static short[] lltData = new short[6020000];
@@ -39,7 +39,7 @@ namespace CSharp_UI
         public static short[] intensDatacp = new short[6020000];
         public static short[] lltDatacp = new short[6020000];
 
-        public static int
+        public static volatile int
             profWidth = 0, profHeight = 0, profStartX = 0, profValid = 0;
         public static int alivecnt = 0;
         public static bool alive = false;
@@ -313,6 +313,10 @@ namespace CSharp_UI
                 rectangle1.Fill = Brushes.LimeGreen;
                 rectangle2.Fill = Brushes.Gainsboro;
             }
+            else
+            {
+                return;
+            }
             rc = -100;
             rc = DRAVANIA.registerUserCB(
                 (int)DRAVANIA.CB_TYPE.CBTYPE_EVENTBASED, (int)DRAVANIA.CbData.CBDATA_PROFILE, CB_liveimg);
@@ -440,25 +444,25 @@ namespace CSharp_UI
             {
                 string str = "";
                 int rc = DRAVANIA.getMACAdr(SensorId, ref str);
-                Console.WriteLine(str, " MAC ID");
+                Console.WriteLine(str + " MAC ID");
                 if (rc != 0) retv = 1;
 
                 string sn = "";
                 rc = DRAVANIA.getSerial(SensorId, ref sn);
-                Console.WriteLine(sn, " Serial No.");
+                Console.WriteLine(sn + " Serial No.");
                 if (rc != 0) retv = 1;
 
                 string sversion = "";
                 rc = DRAVANIA.getSwVersion(SensorId, ref sversion);
-                Console.WriteLine(sversion, "Sw version");
+                Console.WriteLine(sversion + " Sw version");
                 if (rc != 0) retv = 1;
 
                 rc = DRAVANIA.getHwVersion(SensorId, ref sversion);
-                Console.WriteLine(sversion, "Hw version");
+                Console.WriteLine(sversion + " Hw version");
                 if (rc != 0) retv = 1;
 
                 rc = DRAVANIA.getSensorType(SensorId, ref sversion);
-                Console.WriteLine(sversion, "Part Number");
+                Console.WriteLine(sversion + " Part Number");
                 if (rc != 0) retv = 1;
 
                 int sensWidth = 0, sensHeight = 0;
@@ -556,6 +560,7 @@ namespace CSharp_UI
                 short[] BufZ = Enumerable.ToArray(Enumerable.Repeat((short)(0xF0), wdhperrow));
                 Marshal.Copy(BufZ, 0, pZ, wdhperrow);
                 rc = DRAVANIA.createWorldData(SensorId, scanNo, wdhperrow, pZ, ref rgpucoords);
+                Marshal.FreeHGlobal(pZ);
                 if (rc != 0)
                     retv = 1;
                 short[] intensity = Enumerable.ToArray(Enumerable.Repeat((short)(0x10), wdhperrow));
@@ -577,7 +582,7 @@ namespace CSharp_UI
         //*******************************************************************************
         public void config_Param_Func(int par)
         {
-            int rc;
+            int rc = -100;
             if (DRAVANIA.getConnectionState(SensorId) == (int)DRAVANIA.ConnState.CONN_CONNECTED)
             {
                 if (par == (int)DRAVANIA.CONFIG_PARFILES.PAR_SR7000_LIVEIMAGE)
@@ -602,6 +607,8 @@ namespace CSharp_UI
                         rc = DRAVANIA.readCamParsFromFile(ExePath + @"..\resources\sr_api_csharp_demo\Parameter\SR700_3DFixedMode.par");
                     }
                 }
+                if (rc != 0)
+                    return;
                 if (roiSet == false)
                 {
                     rc = DRAVANIA.getSensorSize(SensorId, ref inpWidth, ref inpHeight);
@@ -639,7 +646,7 @@ namespace CSharp_UI
                         {
                             for (int col = 0; col < livWidth / divX; col++)
                             {
-                                Imagedatacp[(row * (livWidth / divX) + col)] = Imagedata[(row * livWidth * divY + col * divX)];
+                                Imagedatacp[(row * (livWidth / divX) + col)] = (byte)Imagedata[(row * livWidth * divY + col * divX)];
                             }
                         }
                         border1.Dispatcher.Invoke(new Action(() =>
@@ -840,7 +847,7 @@ namespace CSharp_UI
 
                 string sn = "";
                 rc = DRAVANIA.getMACAdr(SensorId, ref sn);
-                Console.WriteLine(sn, " MAC ID");
+                Console.WriteLine(sn + " MAC ID");
                 if (rc != 0)
                     textBox9.Text = "Error!";
                 else
@@ -848,28 +855,28 @@ namespace CSharp_UI
 
                 string serialNo = "";
                 rc = DRAVANIA.getSerial(SensorId, ref serialNo);
-                Console.WriteLine(serialNo, " Serial No.");
+                Console.WriteLine(serialNo + " Serial No.");
                 if (rc != 0)
                     textBox8.Text = "Error!";
                 else
                     textBox8.Text = serialNo;
 
                 rc = DRAVANIA.getSwVersion(SensorId, ref info_string);
-                Console.WriteLine(info_string, "Sw version");
+                Console.WriteLine(info_string + " Sw version");
                 if (rc != 0)
                     textBox11.Text = "Error!";
                 else
                     textBox11.Text = info_string;
 
                 rc = DRAVANIA.getHwVersion(SensorId, ref info_string);
-                Console.WriteLine(info_string, "Hw version");
+                Console.WriteLine(info_string + " Hw version");
                 if (rc != 0)
                     textBox12.Text = "Error!";
                 else
                     textBox12.Text = info_string;
 
                 rc = DRAVANIA.getSensorType(SensorId, ref info_string);
-                Console.WriteLine(info_string, "Part Number");
+                Console.WriteLine(info_string + " Part Number");
                 if (rc != 0)
                     textBox6.Text = "Error!";
                 else
@@ -981,10 +988,10 @@ namespace CSharp_UI
             if (textBox4.Text == "")
                 textBox4.Text = "0";
 
-            inpWidth = int.Parse(textBox1.Text);
-            inpHeight = int.Parse(textBox2.Text);
-            inpStartX = int.Parse(textBox3.Text);
-            inpStartY = int.Parse(textBox4.Text);
+            if (!int.TryParse(textBox1.Text, out inpWidth)) inpWidth = -1; // no int: out of range, set back below
+            if (!int.TryParse(textBox2.Text, out inpHeight)) inpHeight = -1;
+            if (!int.TryParse(textBox3.Text, out inpStartX)) inpStartX = -1;
+            if (!int.TryParse(textBox4.Text, out inpStartY)) inpStartY = -1;
 
             if (DRAVANIA.getConnectionState(SensorId) == (int)DRAVANIA.ConnState.CONN_CONNECTED)
             {
@@ -1064,8 +1071,8 @@ namespace CSharp_UI
             if (textBox7.Text == "")
                 textBox7.Text = "0";
 
-            expSmall = int.Parse(textBox5.Text);
-            expLarge = int.Parse(textBox7.Text);
+            if (!int.TryParse(textBox5.Text, out expSmall)) expSmall = -1; // no int: out of range, set back below
+            if (!int.TryParse(textBox7.Text, out expLarge)) expLarge = -1;
             if (checkBox2.IsChecked == true)
                 enDoubleExpo = 1;
             else
