@@ -21,6 +21,15 @@ namespace CSharp_UI
             timer1.Start();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                timer1.Dispose();   // stops it: no tick after the form is gone
+            }
+            base.Dispose(disposing);
+        }
+
         private void timer1_Tick(object sender, EventArgs e)
         {
             csSR_PacketSend latest = null;

@@ -26,12 +26,12 @@ namespace CSharp_UI
     public static int livWidth = 0;
     public static int livHeight = 0;
     public static int livStartX = 0;
-    public static int livValid = 0;
+    public static volatile int livValid = 0;
 
     public const int livImgMaxHeight = 2880;
     public const int livImgMaxWidth = 752;
     public static short[] Imagedata = new short[livImgMaxHeight * livImgMaxWidth];
-    public static short[] Imagedatacp = new short[livImgMaxHeight * livImgMaxWidth];
+    public static byte[] Imagedatacp = new byte[livImgMaxHeight * livImgMaxWidth];
 
     public const int profMaxHeight = 5000;
     public const int profMaxWidth = 1204;
@@ -44,7 +44,7 @@ namespace CSharp_UI
     public static int profWidth = 0;
     public static int profHeight = 0;
     public static int profStartX = 0;
-    public static int profValid = 0;
+    public static volatile int profValid = 0;
 
 
     public static int alivecnt = 0;
@@ -392,7 +392,7 @@ public static bool param_loaded = false;
 
       if (ret != 0)
         {
-    
+        return;
         }
       else
         {
@@ -472,8 +472,8 @@ public static bool param_loaded = false;
         intenDispImg.Source = null;
         lltDispImg.Source = null;
 
-        ret = csDRAVANIA.readCamParsFromFile(@"C:\Users\John.Doe\Desktop\ZendaDex\SR1200_3DFixedMode.par");
-        ret = csDRAVANIA.loadLutFromFile(SensorId, @"C:\Users\John.Doe\Desktop\ZendaDex\SRN_00-00-086.lut");
+        if (!exeApiFlag) ret = csDRAVANIA.loadLutFromFile(SensorId, projectDir + @"\..\..\..\..\..\resources\sr_api_csharp_demo\Calibration\SRN_00-00-810.lut");
+        else ret = csDRAVANIA.loadLutFromFile(SensorId, ExePath + @"..\resources\sr_api_csharp_demo\Calibration\SRN_00-00-810.lut");
         ret = csDRAVANIA.SetParamProfile(SensorId, 100, 400);
         ret = csDRAVANIA.sendParsToCam(SensorId);
         ret = csDRAVANIA.startSensor(SensorId);
@@ -577,30 +577,30 @@ public static bool param_loaded = false;
         int ret = csDRAVANIA.getMACAdr(SensorId, ref mac);
 
         
-        Console.WriteLine(mac, " MAC ID");
+        Console.WriteLine(mac + " MAC ID");
                 
         
         if (ret != 0) flag = 1;
         string serial = "";
         ret = csDRAVANIA.getSerial(SensorId, ref serial);
                 
-        Console.WriteLine(serial, " Serial No.");
+        Console.WriteLine(serial + " Serial No.");
                
         if (ret != 0) flag = 1;
         string version = "";
         ret = csDRAVANIA.getSwVersion(SensorId, ref version);
                
-        Console.WriteLine(version, "Sw version");
+        Console.WriteLine(version + " Sw version");
                
         if (ret != 0) flag = 1;
         ret = csDRAVANIA.getHwVersion(SensorId, ref version);
                
-        Console.WriteLine(version, "Hw version");
+        Console.WriteLine(version + " Hw version");
                
         if (ret != 0) flag = 1;
         ret = csDRAVANIA.getSensorType(SensorId, ref version);
                
-        Console.WriteLine(version, "Part Number");
+        Console.WriteLine(version + " Part Number");
                
         if (ret != 0) flag = 1;
         int width = 0;
@@ -743,6 +743,7 @@ public static bool param_loaded = false;
         csDRAVANIA.SR_3DPOINT[] pWorldData = new csDRAVANIA.SR_3DPOINT[itemCount];
 
         ret = csDRAVANIA.createWorldData(SensorId, itemPos, itemCount, data, ref pWorldData);
+        Marshal.FreeHGlobal(data);
         if (ret == 0)
         {
             
@@ -803,7 +804,7 @@ public static bool param_loaded = false;
                 }
                 }
 
-                if (ret != 0) ;
+                if (ret != 0) return;
 
             if (roiSet) ret = csDRAVANIA.setImager(SensorId, inpStartX, inpStartY, inpWidth, inpHeight, gainEnable, gain);
             else {
@@ -856,7 +857,7 @@ public static bool param_loaded = false;
 
                         for (int k = 0; k < (livWidth / divX); k++)
                         {
-                            Imagedatacp[j * (livWidth / divX) + k] = Imagedata[j * livWidth * divY + k * divX];
+                            Imagedatacp[j * (livWidth / divX) + k] = (byte)Imagedata[j * livWidth * divY + k * divX];
                         }
 
 
@@ -1092,14 +1093,14 @@ public static bool param_loaded = false;
                 string mac = "";
                 ret = csDRAVANIA.getMACAdr(SensorId, ref mac);
 
-                Console.WriteLine(mac, " MAC ID");
+                Console.WriteLine(mac + " MAC ID");
 
                 if (ret != 0) textBox9.Text = "Error!";
                 else textBox9.Text = mac;
                 string serial = "";
                 ret = csDRAVANIA.getSerial(SensorId, ref serial);
 
-                Console.WriteLine(serial, " Serial No.");
+                Console.WriteLine(serial + " Serial No.");
 
 
                 if (ret != 0) textBox8.Text = "Error!";
@@ -1108,19 +1109,19 @@ public static bool param_loaded = false;
 
                 ret = csDRAVANIA.getSwVersion(SensorId, ref temp);
 
-                Console.WriteLine(temp, "Sw version");
+                Console.WriteLine(temp + " Sw version");
 
                 if (ret != 0) textBox11.Text = "Error!";
                 else  textBox11.Text = temp;
                 ret = csDRAVANIA.getHwVersion(SensorId, ref temp);
 
-                Console.WriteLine(temp, "Hw version");
+                Console.WriteLine(temp + " Hw version");
 
                 if (ret != 0) textBox12.Text = "Error!";
                 else textBox12.Text = temp;
                 ret = csDRAVANIA.getSensorType(SensorId, ref temp);
 
-                Console.WriteLine(temp, "Part Number");
+                Console.WriteLine(temp + " Part Number");
 
                 if (ret != 0) textBox6.Text = "Error!";
                 else textBox6.Text = temp;
@@ -1258,10 +1259,10 @@ public static bool param_loaded = false;
       if (textBox2.Text == "") textBox2.Text = "0";
       if (textBox3.Text == "") textBox3.Text = "0";
       if (textBox4.Text == "") textBox4.Text = "0";
-      inpWidth = int.Parse(textBox1.Text);
-      inpHeight = int.Parse(textBox2.Text);
-      inpStartX = int.Parse(textBox3.Text);
-      inpStartY = int.Parse(textBox4.Text);
+      if (!int.TryParse(textBox1.Text, out inpWidth)) inpWidth = -1; // no int: out of range, set back below
+      if (!int.TryParse(textBox2.Text, out inpHeight)) inpHeight = -1;
+      if (!int.TryParse(textBox3.Text, out inpStartX)) inpStartX = -1;
+      if (!int.TryParse(textBox4.Text, out inpStartY)) inpStartY = -1;
 
       int ret;
 
@@ -1345,8 +1346,8 @@ public static bool param_loaded = false;
 
       if (textBox5.Text == "") textBox5.Text = "0";
       if (textBox7.Text == "") textBox7.Text = "0";
-      expSmall = int.Parse(textBox5.Text);
-      expLarge = int.Parse(textBox7.Text);
+      if (!int.TryParse(textBox5.Text, out expSmall)) expSmall = -1; // no int: out of range, set back below
+      if (!int.TryParse(textBox7.Text, out expLarge)) expLarge = -1;
 
       int ret;
       if (checkBox2.IsChecked == true)
