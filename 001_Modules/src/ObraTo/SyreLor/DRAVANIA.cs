@@ -870,7 +870,7 @@ namespace SyreLor
             System.IntPtr pt2 = System.Runtime.InteropServices.Marshal.AllocHGlobal(len * System.Runtime.InteropServices.Marshal.SizeOf(pt));
 
             System.Runtime.InteropServices.Marshal.StructureToPtr(world[0], pt2, false);
-            for (int i = 0; i < world.Length; i++)
+            for (int i = 0; i < len; i++)
             {
                 Marshal.StructureToPtr(world[i], pt2 + i * Marshal.SizeOf(typeof(SR_3DPOINT)), false);
             }

@@ -1256,7 +1256,7 @@ namespace SyreLor
             Marshal.Copy(intens, 0, pointerTointens, len);
             IntPtr pointerToworld = Marshal.AllocHGlobal(len * Marshal.SizeOf(m_world));
             Marshal.StructureToPtr(world[0], pointerToworld, false);
-            for (int i = 0; i < world.Length; i++)
+            for (int i = 0; i < len; i++)
             {
                 Marshal.StructureToPtr(world[i], pointerToworld + (i * Marshal.SizeOf(typeof(SR_3DPOINT))), false);
             }
