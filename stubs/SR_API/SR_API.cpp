@@ -78,7 +78,7 @@ static const struct { int code; const char* text; } errorTexts[] =
     { ERR_CBTYPE, "unknown callback type" },
 };
 
-// C layout of JalteVan.CAMDESC (004_ralvito/src/Additional/HelperClasses.cs)
+// C layout of JalteVan.CAMDESC (SyreLor-x64/JalteVan/HelperClasses.cs)
 struct CAMDESC
 {
     int cam_index;

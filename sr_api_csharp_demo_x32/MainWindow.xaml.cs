@@ -202,9 +202,9 @@ namespace CSharp_UI
             System.Windows.Media.ImageBrush brush = new ImageBrush();
             if (exeApiFlag == false)
             {
-                brush.ImageSource = new BitmapImage(new Uri(projectDir + @"\..\..\..\..\resources\sr_api_csharp_demo\Images\gui_API_Demo.png", UriKind.Absolute));
+                brush.ImageSource = new BitmapImage(new Uri(projectDir + @"\..\..\resources\sr_api_csharp_demo\Images\gui_API_Demo.png", UriKind.Absolute));
                 this.Background = brush;
-                image1.Source = new BitmapImage(new Uri(projectDir + @"\..\..\..\..\resources\sr_api_csharp_demo\Images\GUI_Custcare.png", UriKind.Absolute));
+                image1.Source = new BitmapImage(new Uri(projectDir + @"\..\..\resources\sr_api_csharp_demo\Images\GUI_Custcare.png", UriKind.Absolute));
             }
             else
             {
@@ -542,7 +542,7 @@ namespace CSharp_UI
                 string lutpt;
                 if (exeApiFlag == false)
                 {
-                    lutpt = projectDir + @"\..\..\..\..\resources\sr_api_csharp_demo\Calibration\SRN_00-00-810.lut";
+                    lutpt = projectDir + @"\..\..\resources\sr_api_csharp_demo\Calibration\SRN_00-00-810.lut";
                 }
                 else 
                 {
@@ -589,7 +589,7 @@ namespace CSharp_UI
                 {
                     if (exeApiFlag == false)
                     {
-                        rc = DRAVANIA.readCamParsFromFile(projectDir + @"\..\..\..\..\resources\sr_api_csharp_demo\Parameter\SR700_LiveImage.par");
+                        rc = DRAVANIA.readCamParsFromFile(projectDir + @"\..\..\resources\sr_api_csharp_demo\Parameter\SR700_LiveImage.par");
                     }
                     else 
                     {
@@ -600,7 +600,7 @@ namespace CSharp_UI
                 {
                     if (exeApiFlag == false)
                     {
-                        rc = DRAVANIA.readCamParsFromFile(projectDir + @"\..\..\..\..\resources\sr_api_csharp_demo\Parameter\SR700_3DFixedMode.par");
+                        rc = DRAVANIA.readCamParsFromFile(projectDir + @"\..\..\resources\sr_api_csharp_demo\Parameter\SR700_3DFixedMode.par");
                     }
                     else 
                     {

@@ -262,9 +262,9 @@ public static bool param_loaded = false;
       ImageBrush b = new ImageBrush();
     if (!exeApiFlag) {
 
-        b.ImageSource = new BitmapImage(new Uri(projectDir + @"\..\..\..\..\..\resources\sr_api_csharp_demo\Images\gui_API_Demo.png", UriKind.Absolute));
+        b.ImageSource = new BitmapImage(new Uri(projectDir + @"\..\resources\sr_api_csharp_demo\Images\gui_API_Demo.png", UriKind.Absolute));
         this.Background = b;
-        image1.Source = new BitmapImage(new Uri(projectDir + @"\..\..\..\..\..\resources\sr_api_csharp_demo\Images\GUI_Custcare.png", UriKind.Absolute));
+        image1.Source = new BitmapImage(new Uri(projectDir + @"\..\resources\sr_api_csharp_demo\Images\GUI_Custcare.png", UriKind.Absolute));
     }
     else
     {
@@ -472,7 +472,7 @@ public static bool param_loaded = false;
         intenDispImg.Source = null;
         lltDispImg.Source = null;
 
-        if (!exeApiFlag) ret = csDRAVANIA.loadLutFromFile(SensorId, projectDir + @"\..\..\..\..\..\resources\sr_api_csharp_demo\Calibration\SRN_00-00-810.lut");
+        if (!exeApiFlag) ret = csDRAVANIA.loadLutFromFile(SensorId, projectDir + @"\..\resources\sr_api_csharp_demo\Calibration\SRN_00-00-810.lut");
         else ret = csDRAVANIA.loadLutFromFile(SensorId, ExePath + @"..\resources\sr_api_csharp_demo\Calibration\SRN_00-00-810.lut");
         ret = csDRAVANIA.SetParamProfile(SensorId, 100, 400);
         ret = csDRAVANIA.sendParsToCam(SensorId);
@@ -723,7 +723,7 @@ public static bool param_loaded = false;
 
         string pLutLocationFile = "";
         if (!exeApiFlag) {
-        pLutLocationFile = projectDir + @"\..\..\..\..\..\resources\sr_api_csharp_demo\Calibration\SRN_00-00-810.lut";
+        pLutLocationFile = projectDir + @"\..\resources\sr_api_csharp_demo\Calibration\SRN_00-00-810.lut";
         } else { pLutLocationFile = (ExePath + @"..\resources\sr_api_csharp_demo\Calibration\SRN_00-00-810.lut"); }
 
         ret = csDRAVANIA.loadLutFromFile(SensorId, pLutLocationFile);
@@ -788,7 +788,7 @@ public static bool param_loaded = false;
             if (par == 0)
             {
                 if (!exeApiFlag) {
-                    string paramloc = projectDir + @"\..\..\..\..\..\resources\sr_api_csharp_demo\Parameter\SR700_LiveImage.par";
+                    string paramloc = projectDir + @"\..\resources\sr_api_csharp_demo\Parameter\SR700_LiveImage.par";
                     ret = csDRAVANIA.readCamParsFromFile(paramloc);
 
                 } else {
@@ -798,7 +798,7 @@ public static bool param_loaded = false;
             else if (par == 1)
             {
                 if (!exeApiFlag) {
-                    ret = csDRAVANIA.readCamParsFromFile(projectDir + @"\..\..\..\..\..\resources\sr_api_csharp_demo\Parameter\SR700_3DFixedMode.par");
+                    ret = csDRAVANIA.readCamParsFromFile(projectDir + @"\..\resources\sr_api_csharp_demo\Parameter\SR700_3DFixedMode.par");
                 } else {
                     ret = csDRAVANIA.readCamParsFromFile(ExePath + @"..\resources\sr_api_csharp_demo\Parameter\SR700_3DFixedMode.par");   
                 }
