@@ -273,11 +273,11 @@ namespace SyreLor
             if (cdPtr.ToInt64() != 0)
             {
                 CAMDESC cd = (CAMDESC)Marshal.PtrToStructure(cdPtr, typeof(CAMDESC));
-                if (dattyp == 1)
+                if (dattyp == Constants.DATATYPE_PROFILE)
                 {
                     Marshal.Copy(profile, profileData, 0, height * width);
                 }
-                else if (dattyp == 3)
+                else if (dattyp == Constants.DATATYPE_PROFILE_PLUS_INTENSITY)
                 {
                     Marshal.Copy(profile, profileData, 0, height * width);
                     Marshal.Copy(intensity, intensityData, 0, height * width);
@@ -595,12 +595,12 @@ namespace SyreLor
             {
                 return -1;
             }
-            IntPtr pointerToMACAdr = Marshal.AllocHGlobal(6);
+            IntPtr pointerToMACAdr = Marshal.AllocHGlobal(Constants.MACSIZE);
 
             int result = DRAVANIA_NativeFunctions.SR_API_GetMACAdr(cdPtr, pointerToMACAdr);
 
-            byte[] bytes = new byte[6];
-            Marshal.Copy(pointerToMACAdr, bytes, 0, 6);
+            byte[] bytes = new byte[Constants.MACSIZE];
+            Marshal.Copy(pointerToMACAdr, bytes, 0, Constants.MACSIZE);
 
             macAdr = System.BitConverter.ToString(bytes);
             Marshal.FreeHGlobal(pointerToMACAdr);
@@ -621,12 +621,12 @@ namespace SyreLor
             {
                 return -1;
             }
-            IntPtr pointerToSerial = Marshal.AllocHGlobal(5);
+            IntPtr pointerToSerial = Marshal.AllocHGlobal(Constants.SERIALSIZE);
 
             int result = DRAVANIA_NativeFunctions.SR_API_GetSerial(cdPtr, pointerToSerial);
 
-            byte[] bytes = new byte[6];
-            Marshal.Copy(pointerToSerial, bytes, 0, 5);
+            byte[] bytes = new byte[Constants.SERIALSIZE];
+            Marshal.Copy(pointerToSerial, bytes, 0, Constants.SERIALSIZE);
 
             serial = bytes[0].ToString() + "-" + bytes[1].ToString() + "-" + bytes[2].ToString() + "-" + bytes[3].ToString() + "-" + bytes[4].ToString();
             Marshal.FreeHGlobal(pointerToSerial);
@@ -647,8 +647,8 @@ namespace SyreLor
             {
                 return -1;
             }
-            IntPtr pSwVersion = Marshal.AllocHGlobal(64);
-            IntPtr pHwVersion = Marshal.AllocHGlobal(64);
+            IntPtr pSwVersion = Marshal.AllocHGlobal(Constants.CAMVERSIONSIZE);
+            IntPtr pHwVersion = Marshal.AllocHGlobal(Constants.CAMVERSIONSIZE);
 
             int result = DRAVANIA_NativeFunctions.SR_API_GetCamVersions(cdPtr, pSwVersion, pHwVersion);
 
@@ -671,8 +671,8 @@ namespace SyreLor
             {
                 return -1;
             }
-            IntPtr pSwVersion = Marshal.AllocHGlobal(64);
-            IntPtr pHwVersion = Marshal.AllocHGlobal(64);
+            IntPtr pSwVersion = Marshal.AllocHGlobal(Constants.CAMVERSIONSIZE);
+            IntPtr pHwVersion = Marshal.AllocHGlobal(Constants.CAMVERSIONSIZE);
 
             int result = DRAVANIA_NativeFunctions.SR_API_GetCamVersions(cdPtr, pSwVersion, pHwVersion);
 
@@ -695,7 +695,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            IntPtr pSensorType = Marshal.AllocHGlobal(64);
+            IntPtr pSensorType = Marshal.AllocHGlobal(Constants.CAMVERSIONSIZE);
             int result = DRAVANIA_NativeFunctions.SR_API_GetSensorType(cdPtr, pSensorType);
 
             partNumber = Marshal.PtrToStringAnsi(pSensorType);
@@ -718,25 +718,18 @@ namespace SyreLor
             {
                 return -1;
             }
-            IntPtr pHeight = Marshal.AllocHGlobal(4);
             IntPtr pWidth = Marshal.AllocHGlobal(4);
-            int result = DRAVANIA_NativeFunctions.SR_API_GetSensorSize(cdPtr, pHeight, pWidth);
+            IntPtr pHeight = Marshal.AllocHGlobal(4);
+            int result = DRAVANIA_NativeFunctions.SR_API_GetSensorSize(cdPtr, pWidth, pHeight);
             if (result == 0)
             {
-
-                byte[] byHeight = new byte[4];
-                byte[] byWidth = new byte[4];
-
-                Marshal.Copy(pHeight, byHeight, 0, 4);
-                Marshal.Copy(pWidth, byWidth, 0, 4);
-
-                width = BitConverter.ToInt32(byHeight, 0);
-                height = BitConverter.ToInt32(byWidth, 0);
-                freeBuffers(pHeight, pWidth);
+                width = Marshal.ReadInt32(pWidth);
+                height = Marshal.ReadInt32(pHeight);
+                freeBuffers(pWidth, pHeight);
 
                 return 0;
             }
-            freeBuffers(pHeight, pWidth);
+            freeBuffers(pWidth, pHeight);
             return result;
 
         }
@@ -755,24 +748,18 @@ namespace SyreLor
             {
                 return -1;
             }
-            IntPtr pHeight = Marshal.AllocHGlobal(4);
-            IntPtr pWidth = Marshal.AllocHGlobal(4);
-            int result = DRAVANIA_NativeFunctions.SR_API_GetSensorCenterPosition(cdPtr, pHeight, pWidth);
+            IntPtr pCenterX = Marshal.AllocHGlobal(4);
+            IntPtr pCenterY = Marshal.AllocHGlobal(4);
+            int result = DRAVANIA_NativeFunctions.SR_API_GetSensorCenterPosition(cdPtr, pCenterX, pCenterY);
             if (result == 0)
             {
-                byte[] byHeight = new byte[4];
-                byte[] byWidth = new byte[4];
-
-                Marshal.Copy(pHeight, byHeight, 0, 4);
-                Marshal.Copy(pWidth, byWidth, 0, 4);
-
-                centerX = BitConverter.ToInt32(byHeight, 0);
-                centerY = BitConverter.ToInt32(byWidth, 0);
-                freeBuffers(pHeight, pWidth);
+                centerX = Marshal.ReadInt32(pCenterX);
+                centerY = Marshal.ReadInt32(pCenterY);
+                freeBuffers(pCenterX, pCenterY);
                 return 0;
 
             }
-            freeBuffers(pHeight, pWidth);
+            freeBuffers(pCenterX, pCenterY);
             return result;
         }
 
@@ -792,9 +779,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            int result = DRAVANIA_NativeFunctions.SR_API_SetLaser(cdPtr, pulse_mode, external_mode, enable, power);
-
-            return result;
+            return DRAVANIA_NativeFunctions.SR_API_SetLaser(cdPtr, pulse_mode, external_mode, enable, power);
         }
 
         /// <summary>
@@ -811,9 +796,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            int result = DRAVANIA_NativeFunctions.SR_API_SetOutput(cdPtr, channel, val);
-
-            return result;
+            return DRAVANIA_NativeFunctions.SR_API_SetOutput(cdPtr, channel, val);
         }
 
         /// <summary>
@@ -834,10 +817,7 @@ namespace SyreLor
             int result = DRAVANIA_NativeFunctions.SR_API_GetInput(cdPtr, channel, pointerTOval);
             if (result == 0)
             {
-
-                byte[] byVal = new byte[4];
-                Marshal.Copy(pointerTOval, byVal, 0, 4);
-                val = BitConverter.ToInt32(byVal, 0);
+                val = Marshal.ReadInt32(pointerTOval);
                 Marshal.FreeHGlobal(pointerTOval);
                 return 0;
 
@@ -862,9 +842,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            int result = DRAVANIA_NativeFunctions.SR_API_SetExposure(cdPtr, 0, enableDoubleExpo, expo_small, expo_large);
-
-            return result;
+            return DRAVANIA_NativeFunctions.SR_API_SetExposure(cdPtr, 0, enableDoubleExpo, expo_small, expo_large);
         }
 
         /// <summary>
@@ -887,9 +865,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            int result = DRAVANIA_NativeFunctions.SR_API_SetTrigger(cdPtr, 0, mode, source, edge, outputselect, trigfrq, trigcnt, trigoffset);
-
-            return result;
+            return DRAVANIA_NativeFunctions.SR_API_SetTrigger(cdPtr, 0, mode, source, edge, outputselect, trigfrq, trigcnt, trigoffset);
 
         }
 
@@ -913,9 +889,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            int result = DRAVANIA_NativeFunctions.SR_API_SetImager(cdPtr, 0, startx, starty, width, height, gainEnable, gain);
-
-            return result;
+            return DRAVANIA_NativeFunctions.SR_API_SetImager(cdPtr, 0, startx, starty, width, height, gainEnable, gain);
 
         }
 
@@ -941,10 +915,6 @@ namespace SyreLor
 
             int result = DRAVANIA_NativeFunctions.SR_API_SetReadInput(cdPtr, 0, pointerToActive, pointerToCondition);
             freeBuffers(pointerToActive, pointerToCondition);
-            if (result == 0)
-            {
-                return 0;
-            }
             return result;
         }
         #endregion
@@ -979,26 +949,12 @@ namespace SyreLor
             int result = DRAVANIA_NativeFunctions.SR_API_GetImager(cdPtr, 0, pointerToStartx, pointerToStarty, pointerToWidth, pointerToHeight, pointerToGainenable, pointerToGain);
             if (result == 0)
             {
-
-                byte[] byStartx = new byte[4];
-                byte[] byStarty = new byte[4];
-                byte[] byWidth = new byte[4];
-                byte[] byHeight = new byte[4];
-                byte[] byGainenable = new byte[4];
-                byte[] byGain = new byte[4];
-                Marshal.Copy(pointerToStartx, byStartx, 0, 4);
-                Marshal.Copy(pointerToStarty, byStarty, 0, 4);
-                Marshal.Copy(pointerToWidth, byWidth, 0, 4);
-                Marshal.Copy(pointerToHeight, byHeight, 0, 4);
-                Marshal.Copy(pointerToGainenable, byGainenable, 0, 4);
-                Marshal.Copy(pointerToGain, byGain, 0, 4);
-
-                startx    = BitConverter.ToInt32(byStartx, 0);
-                starty    = BitConverter.ToInt32(byStarty, 0);
-                width     = BitConverter.ToInt32(byWidth, 0);
-                height    = BitConverter.ToInt32(byHeight, 0);
-                gainEnable = BitConverter.ToInt32(byGainenable, 0);
-                gain      = BitConverter.ToInt32(byGain, 0);
+                startx    = Marshal.ReadInt32(pointerToStartx);
+                starty    = Marshal.ReadInt32(pointerToStarty);
+                width     = Marshal.ReadInt32(pointerToWidth);
+                height    = Marshal.ReadInt32(pointerToHeight);
+                gainEnable = Marshal.ReadInt32(pointerToGainenable);
+                gain      = Marshal.ReadInt32(pointerToGain);
                 freeBuffers(pointerToStartx, pointerToStarty, pointerToWidth, pointerToHeight, pointerToGainenable, pointerToGain);
                 return 0;
 
@@ -1031,17 +987,9 @@ namespace SyreLor
             int result = DRAVANIA_NativeFunctions.SR_API_GetExposure(cdPtr, 0, pointerToEnableDoubleExpo, pointerToExpSmall, pointerToExpLarge);
             if (result == 0)
             {
-
-                byte[] byExpSmall = new byte[4];
-                byte[] byExpLarge = new byte[4];
-                byte[] byEnableDoubleExpo = new byte[4];
-                Marshal.Copy(pointerToExpSmall,          byExpSmall,       0, 4);
-                Marshal.Copy(pointerToExpLarge,          byExpLarge,       0, 4);
-                Marshal.Copy(pointerToEnableDoubleExpo,  byEnableDoubleExpo, 0, 4);
-
-                expo_small = BitConverter.ToInt32(byExpSmall, 0);
-                expo_large = BitConverter.ToInt32(byExpLarge, 0);
-                enableDoubleExpo = BitConverter.ToInt32(byEnableDoubleExpo, 0);
+                expo_small = Marshal.ReadInt32(pointerToExpSmall);
+                expo_large = Marshal.ReadInt32(pointerToExpLarge);
+                enableDoubleExpo = Marshal.ReadInt32(pointerToEnableDoubleExpo);
                 freeBuffers(pointerToExpSmall, pointerToExpLarge, pointerToEnableDoubleExpo);
 
                 return 0;
@@ -1085,29 +1033,13 @@ namespace SyreLor
             int result = DRAVANIA_NativeFunctions.SR_API_GetTrigger(cdPtr, 0, pointerTomode, pointerTosource, pointerToedge, pointerTooutputselect, pointerTotrigfrq, pointerTotrigcnt, pointerTotrigoffset);
             if (result == 0)
             {
-
-                byte[] byMode = new byte[4];
-                byte[] bySource = new byte[4];
-                byte[] byEdge = new byte[4];
-                byte[] byOutputSelect = new byte[4];
-                byte[] byTrigFrq = new byte[4];
-                byte[] byTrigCnt = new byte[4];
-                byte[] byTrigOffset = new byte[4];
-                Marshal.Copy(pointerTomode, byMode, 0, 4);
-                Marshal.Copy(pointerTosource, bySource, 0, 4);
-                Marshal.Copy(pointerToedge, byEdge, 0, 4);
-                Marshal.Copy(pointerTooutputselect, byOutputSelect, 0, 4);
-                Marshal.Copy(pointerTotrigfrq, byTrigFrq, 0, 4);
-                Marshal.Copy(pointerTotrigcnt, byTrigCnt, 0, 4);
-                Marshal.Copy(pointerTotrigoffset, byTrigOffset, 0, 4);
-
-                mode = BitConverter.ToInt32(byMode, 0);
-                source = BitConverter.ToInt32(bySource, 0);
-                edge = BitConverter.ToInt32(byEdge, 0);
-                outputselect = BitConverter.ToInt32(byOutputSelect, 0);
-                trigfrq = BitConverter.ToInt32(byTrigFrq, 0);
-                trigcnt = BitConverter.ToInt32(byTrigCnt, 0);
-                trigoffset = BitConverter.ToInt32(byTrigOffset, 0);
+                mode = Marshal.ReadInt32(pointerTomode);
+                source = Marshal.ReadInt32(pointerTosource);
+                edge = Marshal.ReadInt32(pointerToedge);
+                outputselect = Marshal.ReadInt32(pointerTooutputselect);
+                trigfrq = Marshal.ReadInt32(pointerTotrigfrq);
+                trigcnt = Marshal.ReadInt32(pointerTotrigcnt);
+                trigoffset = Marshal.ReadInt32(pointerTotrigoffset);
                 freeBuffers(pointerTomode, pointerTosource, pointerToedge, pointerTooutputselect, pointerTotrigfrq, pointerTotrigcnt, pointerTotrigoffset);
                 return 0;
 
@@ -1163,19 +1095,19 @@ namespace SyreLor
             {
                 return -1018;
             }
-            if (dattyp < 1 || dattyp > 3)
+            if (dattyp < Constants.DATATYPE_PROFILE || dattyp > Constants.DATATYPE_PROFILE_PLUS_INTENSITY)
             {
                 return -1018;
             }
 
-            if (dattyp == 1)
+            if (dattyp == Constants.DATATYPE_PROFILE)
             {
                 for (int i = 0; i < width * height; i++)
                 {
                     profData[i] = data[i];
                 }
             }
-            else if (dattyp == 2)
+            else if (dattyp == Constants.DATATYPE_INTENSITY)
             {
                 for (int i = 0; i < width * height; i++)
                 {
@@ -1213,24 +1145,24 @@ namespace SyreLor
             {
                 return -1;
             }
-            SR_3DPOINT m_world = new SR_3DPOINT();
-            IntPtr m_pWorld = Marshal.AllocHGlobal(width * Marshal.SizeOf(m_world));
-            Marshal.StructureToPtr(m_world, m_pWorld, false);
-            int result = DRAVANIA_NativeFunctions.SR_API_CreateWorldData(cdPtr, startX, width, profil, m_pWorld);
+            SR_3DPOINT point = new SR_3DPOINT();
+            IntPtr pointerToWorld = Marshal.AllocHGlobal(width * Marshal.SizeOf(point));
+            Marshal.StructureToPtr(point, pointerToWorld, false);
+            int result = DRAVANIA_NativeFunctions.SR_API_CreateWorldData(cdPtr, startX, width, profil, pointerToWorld);
             if (result == 0)
             {
 
                 for (int i = 0; i < width; i++)
                 {
-                    world[i] = (SR_3DPOINT)Marshal.PtrToStructure(m_pWorld + (i * Marshal.SizeOf(m_world)), typeof(SR_3DPOINT));
+                    world[i] = (SR_3DPOINT)Marshal.PtrToStructure(pointerToWorld + (i * Marshal.SizeOf(point)), typeof(SR_3DPOINT));
                 }
-                Marshal.FreeHGlobal(m_pWorld);
+                Marshal.FreeHGlobal(pointerToWorld);
 
                 return 0;
             }
             else
             {
-                Marshal.FreeHGlobal(m_pWorld);
+                Marshal.FreeHGlobal(pointerToWorld);
                 return result;
             }
 
@@ -1251,33 +1183,33 @@ namespace SyreLor
         /// <returns></returns>
         public static SR_Result remapWorldToMatrix(ref SR_3DPOINT[] world, ref Int16[] intens, int len, float range_start, float range_end, ref Int16[] iS, ref Int16[] zS, float offsetZ, float scaleZ)
         {
-            SR_3DPOINT m_world = new SR_3DPOINT();
+            SR_3DPOINT point = new SR_3DPOINT();
             IntPtr pointerTointens = Marshal.AllocHGlobal(len * 2);
             Marshal.Copy(intens, 0, pointerTointens, len);
-            IntPtr pointerToworld = Marshal.AllocHGlobal(len * Marshal.SizeOf(m_world));
+            IntPtr pointerToworld = Marshal.AllocHGlobal(len * Marshal.SizeOf(point));
             Marshal.StructureToPtr(world[0], pointerToworld, false);
             for (int i = 0; i < len; i++)
             {
                 Marshal.StructureToPtr(world[i], pointerToworld + (i * Marshal.SizeOf(typeof(SR_3DPOINT))), false);
             }
-            IntPtr m_iS = Marshal.AllocHGlobal(len * 2);
-            IntPtr m_zS = Marshal.AllocHGlobal(len * 2);
-            int result = DRAVANIA_NativeFunctions.SR_API_RemapWorldToMatrix(pointerToworld, pointerTointens, len, range_start, range_end, m_iS, m_zS, offsetZ, scaleZ);
+            IntPtr pointerToiS = Marshal.AllocHGlobal(len * 2);
+            IntPtr pointerTozS = Marshal.AllocHGlobal(len * 2);
+            int result = DRAVANIA_NativeFunctions.SR_API_RemapWorldToMatrix(pointerToworld, pointerTointens, len, range_start, range_end, pointerToiS, pointerTozS, offsetZ, scaleZ);
             if (result == 0)
             {
 
                 for (int i = 0; i < len; i++)
                 {
-                    Marshal.Copy(m_zS, zS, 0, len);
-                    Marshal.Copy(m_iS, iS, 0, len);
+                    Marshal.Copy(pointerTozS, zS, 0, len);
+                    Marshal.Copy(pointerToiS, iS, 0, len);
 
                 }
-                freeBuffers(pointerTointens, pointerToworld, m_iS, m_zS);
+                freeBuffers(pointerTointens, pointerToworld, pointerToiS, pointerTozS);
                 return 0;
             }
             else
             {
-                freeBuffers(pointerTointens, pointerToworld, m_iS, m_zS);
+                freeBuffers(pointerTointens, pointerToworld, pointerToiS, pointerTozS);
                 return result;
             }
         }
@@ -1297,14 +1229,14 @@ namespace SyreLor
             {
                 return -1;
             }
-            IntPtr m_point = Marshal.AllocHGlobal(Marshal.SizeOf(point));
-            Marshal.StructureToPtr(point, m_point, false);
+            IntPtr pointerToPoint = Marshal.AllocHGlobal(Marshal.SizeOf(point));
+            Marshal.StructureToPtr(point, pointerToPoint, false);
             IntPtr imgPointerX = Marshal.AllocHGlobal(4);
             IntPtr imgPointerY = Marshal.AllocHGlobal(4);
-            int result = DRAVANIA_NativeFunctions.SR_API_WorldToImage(cdPtr, m_point, imgPointerX, imgPointerY);
+            int result = DRAVANIA_NativeFunctions.SR_API_WorldToImage(cdPtr, pointerToPoint, imgPointerX, imgPointerY);
             imgX = Marshal.ReadInt32(imgPointerX);
             imgY = Marshal.ReadInt32(imgPointerY);
-            freeBuffers(m_point, imgPointerX, imgPointerY);
+            freeBuffers(pointerToPoint, imgPointerX, imgPointerY);
 
             return result;
         }
@@ -1326,20 +1258,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            IntPtr pointerToInfoLut = Marshal.AllocHGlobal(2048);
-            byte[] arrayByte = new byte[2048];
-            byte[] arrClear = Enumerable.Repeat((byte)36, 2048).ToArray();
-            Marshal.Copy(arrClear, 0, pointerToInfoLut, 2048);
-            int result = DRAVANIA_NativeFunctions.SR_API_ReadLutInfoFile(cdPtr, DateiPfad, infoLut);
-            Marshal.FreeHGlobal(pointerToInfoLut);
-            if (result == 0)
-            {
-                return 0;
-            }
-            else
-            {
-                return result;
-            }
+            return DRAVANIA_NativeFunctions.SR_API_ReadLutInfoFile(cdPtr, DateiPfad, infoLut);
         }
 
 
@@ -1424,8 +1343,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            int result = DRAVANIA_NativeFunctions.SR_API_GetModule(cdPtr, rowNum, name, methodName, methodCode, nextName, inst, numModule);
-            return result;
+            return DRAVANIA_NativeFunctions.SR_API_GetModule(cdPtr, rowNum, name, methodName, methodCode, nextName, inst, numModule);
         }
 
 
@@ -1436,8 +1354,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            int result = DRAVANIA_NativeFunctions.SR_API_SetModule(cdPtr, rowNum, nextName);
-            return result;
+            return DRAVANIA_NativeFunctions.SR_API_SetModule(cdPtr, rowNum, nextName);
         }
 
         /// <summary>
@@ -1480,9 +1397,7 @@ namespace SyreLor
                 return -1;
             }
 
-            int result = DRAVANIA_NativeFunctions.SR_API_SetParamProfile(cdPtr, 0, packetSize, numOfProfiles);
-            
-            return result;
+            return DRAVANIA_NativeFunctions.SR_API_SetParamProfile(cdPtr, 0, packetSize, numOfProfiles);
         }
 
         /// <summary>
@@ -1498,7 +1413,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            IntPtr sensorName = Marshal.AllocHGlobal(64);
+            IntPtr sensorName = Marshal.AllocHGlobal(Constants.CAMVERSIONSIZE);
             int result = DRAVANIA_NativeFunctions.SR_API_GetSensorName(cdPtr, sensorName);
             productName = Marshal.PtrToStringAnsi(sensorName);
             Marshal.FreeHGlobal(sensorName);

@@ -56,13 +56,13 @@ namespace SyreLor
         public enum Status { STATUS_PONG = 1 }
 
         // Connection state as returned by getConnectionState (STATE_CAMERA_CONNECTED)
-        public enum ConnState { CONN_CONNECTED = 30 }
+        public enum ConnState { CONN_CONNECTED = Constants.STATE_CAMERA_CONNECTED }
 
         // Callback types for registerUserCB: event based live images (SRCB_CAMDATAMODE), default mode profiles (SRCB_SENSORDEFAULTMODE)
-        public enum CB_TYPE { CBTYPE_EVENTBASED = 1, CBTYPE_DEFAULT = 10 }
+        public enum CB_TYPE { CBTYPE_EVENTBASED = Constants.SRCB_CAMDATAMODE, CBTYPE_DEFAULT = Constants.SRCB_SENSORDEFAULTMODE }
 
         // Callback data channels for registerUserCB (DEFAULT_LIVEIMAGE_CHANNEL, DEFAULT_PROFILEIMAGE_CHANNEL)
-        public enum CbData { CBDATA_PROFILE = 0x8010, CBDATA_ALL = 0x8020 }
+        public enum CbData { CBDATA_PROFILE = Constants.DEFAULT_LIVEIMAGE_CHANNEL, CBDATA_ALL = Constants.DEFAULT_PROFILEIMAGE_CHANNEL }
 
         // Parameter files of the demo: par=0 live image, par=1 3D fixed mode
         public enum CONFIG_PARFILES { PAR_SR7000_LIVEIMAGE = 0, PAR_SR7000_3DFIXEDMODE = 1 }
@@ -85,16 +85,15 @@ namespace SyreLor
         // Callback function getting called by the dll
         private static int callBackLive(System.IntPtr cdPtr, int dattyp, int startX, int height, int width, System.IntPtr Data)
         {         
-            int res = 0;
             if(cdPtr.ToInt64() != 0)
             {
                 JalteVan.CAMDESC camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(cdPtr, typeof(JalteVan.CAMDESC));
 
-                System.Runtime.InteropServices.Marshal.Copy(Data, (byte[])liveData, 0, height * width);
+                System.Runtime.InteropServices.Marshal.Copy(Data, liveData, 0, height * width);
                 for (int i = 0; i < (height * width); ++i) { data[i] = liveData[i]; }                
                 m_userCbf(camd.cam_index, dattyp, startX, height, width, ref data);
             }
-            return res;
+            return 0;
         }
 
         // Callback function for profiles with external data. Getting called by the dll
@@ -123,11 +122,11 @@ namespace SyreLor
             if (cdPtr.ToInt64() != 0)
             {
                 JalteVan.CAMDESC camd = (JalteVan.CAMDESC)System.Runtime.InteropServices.Marshal.PtrToStructure(cdPtr, typeof(JalteVan.CAMDESC));
-                if (dattyp == 1) // profile
+                if (dattyp == Constants.DATATYPE_PROFILE) // profile
                 {
                     System.Runtime.InteropServices.Marshal.Copy(profile, prof_data, 0, height * width);
                 }
-                else if (dattyp == 3) // 3D profile
+                else if (dattyp == Constants.DATATYPE_PROFILE_PLUS_INTENSITY) // 3D profile
                 {
                     System.Runtime.InteropServices.Marshal.Copy(profile, prof_data, 0, height * width);
                     System.Runtime.InteropServices.Marshal.Copy(intensity, int_data, 0, height * width);
@@ -153,31 +152,31 @@ namespace SyreLor
         {
             if (width == 0) return -1017;
             if (height == 0) return -1018;
-            if (dattyp < 1 || dattyp > 3) return -1018;
+            if (dattyp < Constants.DATATYPE_PROFILE || dattyp > Constants.DATATYPE_PROFILE_PLUS_INTENSITY) return -1018;
 
             int i; // index for data
-            if (dattyp == 1)
+            if (dattyp == Constants.DATATYPE_PROFILE)
             {
                 for (i = 0; i < width * height; i++)
                 {
                     profData[i] = data[i];
                 }
             }
-            else if(dattyp == 2)
+            else if(dattyp == Constants.DATATYPE_INTENSITY)
             {
                 for (i = 0; i < width * height; i++)
                 {
                     intensData[i] = data[i];
                 }
             }
-            else if (dattyp == 3)
+            else if (dattyp == Constants.DATATYPE_PROFILE_PLUS_INTENSITY)
             {
                 int index = 0;
                 for (i = 0; i < width * height; i += 2)
                 {
                     profData[index] = data[i];
-                    intensData[index] = (short)((short)(data[i + 1]) & 0x03ff);
-                    lltData[index] = (short)((short)(data[i + 1]) >> 10);
+                    intensData[index] = (short)(data[i + 1] & 0x03ff);
+                    lltData[index] = (short)(data[i + 1] >> 10);
                     index++;
                 }
                 width = width / 2;
@@ -218,8 +217,7 @@ namespace SyreLor
         public static int init(StatusCB statuscb)
         {
             m_statusCbf = statuscb;
-            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_Init(MSGHandler);
-            return res;
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_Init(MSGHandler);
         }
 
         // Message callback function getting called by the dll       
@@ -333,7 +331,6 @@ namespace SyreLor
         // returns 100+ for found cameras but without matching ip/port
         private static int getSensorId(string sensorName, string ipAdr, ushort port)
         {
-            int id = -1;
             if (m_camDescPtrs != null)
             {
                 JalteVan.CAMDESC camd = new JalteVan.CAMDESC();
@@ -345,8 +342,7 @@ namespace SyreLor
                     {
                         if (camd.IPAdr == ipAdr && camd.portnum == port)
                         {
-                            id = camd.cam_index;
-                            return id;
+                            return camd.cam_index;
                         }
 
                         // else sensor found, but different ip/port, return its camera number
@@ -354,7 +350,7 @@ namespace SyreLor
                     }
                 }
             }
-            return id;
+            return -1;
         }
 
         // Starts acquisition of camera that has id camnum e.g. after init or after setTCPParameters
@@ -450,10 +446,10 @@ namespace SyreLor
             {
                 return -1;
             }
-            System.IntPtr mac = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(byte) * 6);
+            System.IntPtr mac = System.Runtime.InteropServices.Marshal.AllocHGlobal(Constants.MACSIZE);
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetMACAdr(ptr, mac);
-            byte[] byteArray = new byte[6];
-            System.Runtime.InteropServices.Marshal.Copy(mac, byteArray, 0, 6);
+            byte[] byteArray = new byte[Constants.MACSIZE];
+            System.Runtime.InteropServices.Marshal.Copy(mac, byteArray, 0, Constants.MACSIZE);
             macAdr = System.BitConverter.ToString(byteArray);
             System.Runtime.InteropServices.Marshal.FreeHGlobal(mac);
             return res;
@@ -467,10 +463,10 @@ namespace SyreLor
             {
                 return -1;
             }
-            System.IntPtr serPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(byte) * 5);
+            System.IntPtr serPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(Constants.SERIALSIZE);
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetSerial(ptr, serPtr);
-            byte[] byteArray = new byte[6];
-            System.Runtime.InteropServices.Marshal.Copy(serPtr, byteArray, 0, 5);
+            byte[] byteArray = new byte[Constants.SERIALSIZE];
+            System.Runtime.InteropServices.Marshal.Copy(serPtr, byteArray, 0, Constants.SERIALSIZE);
             serial = byteArray[0].ToString() + "-" + byteArray[1].ToString() + "-" + byteArray[2].ToString() + "-" + byteArray[3].ToString() + "-" + byteArray[4].ToString();
             System.Runtime.InteropServices.Marshal.FreeHGlobal(serPtr);
 
@@ -485,8 +481,8 @@ namespace SyreLor
             {
                 return -1;
             }
-            System.IntPtr sw = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
-            System.IntPtr hw = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
+            System.IntPtr sw = System.Runtime.InteropServices.Marshal.AllocHGlobal(Constants.CAMVERSIONSIZE);
+            System.IntPtr hw = System.Runtime.InteropServices.Marshal.AllocHGlobal(Constants.CAMVERSIONSIZE);
 
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetCamVersions(ptr, sw, hw);
             swVersion = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(sw);
@@ -503,8 +499,8 @@ namespace SyreLor
             {
                 return -1;
             }
-            System.IntPtr sw = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
-            System.IntPtr hw = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
+            System.IntPtr sw = System.Runtime.InteropServices.Marshal.AllocHGlobal(Constants.CAMVERSIONSIZE);
+            System.IntPtr hw = System.Runtime.InteropServices.Marshal.AllocHGlobal(Constants.CAMVERSIONSIZE);
 
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetCamVersions(ptr, sw, hw);
             hwVersion = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(hw);
@@ -521,7 +517,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            System.IntPtr part = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
+            System.IntPtr part = System.Runtime.InteropServices.Marshal.AllocHGlobal(Constants.CAMVERSIONSIZE);
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetSensorType(ptr, part);
             partNumber = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(part);
             System.Runtime.InteropServices.Marshal.FreeHGlobal(part);
@@ -542,13 +538,8 @@ namespace SyreLor
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetSensorSize(ptr, w, h);
             if (res == 0)
             {
-                byte[] widthptr = new byte[sizeof(int)];
-                byte[] heightptr = new byte[sizeof(int)];
-
-                System.Runtime.InteropServices.Marshal.Copy(w, widthptr, 0, sizeof(int));
-                System.Runtime.InteropServices.Marshal.Copy(h, heightptr, 0, sizeof(int));
-                width = System.BitConverter.ToInt32(widthptr, 0);
-                height = System.BitConverter.ToInt32(heightptr, 0);
+                width = System.Runtime.InteropServices.Marshal.ReadInt32(w);
+                height = System.Runtime.InteropServices.Marshal.ReadInt32(h);
                 freeBuffers(w, h);
                 return 0;
             }
@@ -569,13 +560,8 @@ namespace SyreLor
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetSensorCenterPosition(ptr, x, y);
             if (res == 0)
             {
-                byte[] centerXptr = new byte[sizeof(int)];
-                byte[] centerYptr = new byte[sizeof(int)];
-
-                System.Runtime.InteropServices.Marshal.Copy(x, centerXptr, 0, sizeof(int));
-                System.Runtime.InteropServices.Marshal.Copy(y, centerYptr, 0, sizeof(int));
-                centerX = System.BitConverter.ToInt32(centerXptr, 0);
-                centerY = System.BitConverter.ToInt32(centerYptr, 0);
+                centerX = System.Runtime.InteropServices.Marshal.ReadInt32(x);
+                centerY = System.Runtime.InteropServices.Marshal.ReadInt32(y);
                 freeBuffers(x, y);
                 return 0;
             }
@@ -592,9 +578,7 @@ namespace SyreLor
                 return -1;
             }
             
-            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetLaser(ptr, pulse_mode, external_mode, enable, power);
-            
-            return res;
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_SetLaser(ptr, pulse_mode, external_mode, enable, power);
         }
 
         // Library Command: SensorControl SetOutput
@@ -606,9 +590,7 @@ namespace SyreLor
                 return -1;
             }
 
-            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetOutput(ptr, channel, val);
-
-            return res;
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_SetOutput(ptr, channel, val);
         }
 
         // Library Command: SensorControlGetInput
@@ -626,9 +608,7 @@ namespace SyreLor
 
             if (res == 0)
             {
-                byte[] value = new byte[sizeof(int)];
-                System.Runtime.InteropServices.Marshal.Copy(inputVal, value, 0, sizeof(int));
-                val = System.BitConverter.ToInt32(value, 0);
+                val = System.Runtime.InteropServices.Marshal.ReadInt32(inputVal);
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(inputVal);
                 return 0;
             }
@@ -645,9 +625,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetExposure(ptr, 0, enableDoubleExpo, expo_small, expo_large);
-
-            return res;
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_SetExposure(ptr, 0, enableDoubleExpo, expo_small, expo_large);
         }
 
         // Trigger setter
@@ -658,9 +636,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetTrigger(ptr, 0, mode, source, edge, outputselect, trigfrq, trigcnt, trigoffset);
-
-            return res;
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_SetTrigger(ptr, 0, mode, source, edge, outputselect, trigfrq, trigcnt, trigoffset);
         }
 
         // Image Height setter
@@ -671,9 +647,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetImager(ptr, 0, startx, starty, width, height, gainEnable, gain);
-
-            return res;
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_SetImager(ptr, 0, startx, starty, width, height, gainEnable, gain);
         }
 
         // set ReadInput
@@ -690,9 +664,6 @@ namespace SyreLor
             System.Runtime.InteropServices.Marshal.WriteInt32(cond, condition);
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetReadInput(ptr, 0, act, cond);
             freeBuffers(act, cond);
-
-            if (res == 0)
-            { return 0; }
             return res;
         }
 
@@ -713,26 +684,12 @@ namespace SyreLor
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetImager(ptr, 0, sx, sy, w, h, ge, gv);
             if (res == 0)
             {
-                byte[] startxptr = new byte[sizeof(int)];
-                byte[] startyptr = new byte[sizeof(int)];
-                byte[] widthptr = new byte[sizeof(int)];
-                byte[] heightptr = new byte[sizeof(int)];
-                byte[] gainenableptr = new byte[sizeof(int)];
-                byte[] gainvalueptr = new byte[sizeof(int)];
-
-                System.Runtime.InteropServices.Marshal.Copy(sx, startxptr, 0, sizeof(int));
-                System.Runtime.InteropServices.Marshal.Copy(sy, startyptr, 0, sizeof(int));
-                System.Runtime.InteropServices.Marshal.Copy(w, widthptr, 0, sizeof(int));
-                System.Runtime.InteropServices.Marshal.Copy(h, heightptr, 0, sizeof(int));
-                System.Runtime.InteropServices.Marshal.Copy(ge, gainenableptr, 0, sizeof(int));
-                System.Runtime.InteropServices.Marshal.Copy(gv, gainvalueptr, 0, sizeof(int));
-
-                startx = System.BitConverter.ToInt32(startxptr, 0);
-                starty = System.BitConverter.ToInt32(startyptr, 0);
-                width = System.BitConverter.ToInt32(widthptr, 0);
-                height = System.BitConverter.ToInt32(heightptr, 0);
-                gainEnable = System.BitConverter.ToInt32(gainenableptr, 0);
-                gain = System.BitConverter.ToInt32(gainvalueptr, 0);
+                startx = System.Runtime.InteropServices.Marshal.ReadInt32(sx);
+                starty = System.Runtime.InteropServices.Marshal.ReadInt32(sy);
+                width = System.Runtime.InteropServices.Marshal.ReadInt32(w);
+                height = System.Runtime.InteropServices.Marshal.ReadInt32(h);
+                gainEnable = System.Runtime.InteropServices.Marshal.ReadInt32(ge);
+                gain = System.Runtime.InteropServices.Marshal.ReadInt32(gv);
                 freeBuffers(sx, sy, w, h, ge, gv);
 
                 return 0;
@@ -755,17 +712,9 @@ namespace SyreLor
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetExposure(ptr, 0, ede, expos, expol);
             if (res == 0)
             {
-                byte[] expotimSptr = new byte[sizeof(int)];
-                byte[] expotimLptr = new byte[sizeof(int)];
-                byte[] expodouptr = new byte[sizeof(int)];
-
-                System.Runtime.InteropServices.Marshal.Copy(expos, expotimSptr, 0, sizeof(int));
-                System.Runtime.InteropServices.Marshal.Copy(expol, expotimLptr, 0, sizeof(int));
-                System.Runtime.InteropServices.Marshal.Copy(ede, expodouptr, 0, sizeof(int));
-
-                expo_small = System.BitConverter.ToInt32(expotimSptr, 0);
-                expo_large = System.BitConverter.ToInt32(expotimLptr, 0);
-                enableDoubleExpo = System.BitConverter.ToInt32(expodouptr, 0);
+                expo_small = System.Runtime.InteropServices.Marshal.ReadInt32(expos);
+                expo_large = System.Runtime.InteropServices.Marshal.ReadInt32(expol);
+                enableDoubleExpo = System.Runtime.InteropServices.Marshal.ReadInt32(ede);
                 freeBuffers(expos, expol, ede);
 
                 return 0;
@@ -793,29 +742,13 @@ namespace SyreLor
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetTrigger(ptr, 0, m, s, e, os, tf, tc, to);
             if (res == 0)
             {
-                byte[] modePtr = new byte[sizeof(int)];
-                byte[] sourcePtr = new byte[sizeof(int)];
-                byte[] edgePtr = new byte[sizeof(int)];
-                byte[] selPtr = new byte[sizeof(int)];
-                byte[] freqPtr = new byte[sizeof(int)];
-                byte[] cntPtr = new byte[sizeof(int)];
-                byte[] offsetPtr = new byte[sizeof(int)];
-
-                System.Runtime.InteropServices.Marshal.Copy(m, modePtr, 0, sizeof(int));
-                System.Runtime.InteropServices.Marshal.Copy(s, sourcePtr, 0, sizeof(int));
-                System.Runtime.InteropServices.Marshal.Copy(e, edgePtr, 0, sizeof(int));
-                System.Runtime.InteropServices.Marshal.Copy(os, selPtr, 0, sizeof(int));
-                System.Runtime.InteropServices.Marshal.Copy(tf, freqPtr, 0, sizeof(int));
-                System.Runtime.InteropServices.Marshal.Copy(tc, cntPtr, 0, sizeof(int));
-                System.Runtime.InteropServices.Marshal.Copy(to, offsetPtr, 0, sizeof(int));
-
-                mode = System.BitConverter.ToInt32(modePtr, 0);
-                source = System.BitConverter.ToInt32(sourcePtr, 0);
-                edge = System.BitConverter.ToInt32(edgePtr, 0);
-                outputselect = System.BitConverter.ToInt32(selPtr, 0);
-                trigfrq = System.BitConverter.ToInt32(freqPtr, 0);
-                trigcnt = System.BitConverter.ToInt32(cntPtr, 0);
-                trigoffset = System.BitConverter.ToInt32(offsetPtr, 0);
+                mode = System.Runtime.InteropServices.Marshal.ReadInt32(m);
+                source = System.Runtime.InteropServices.Marshal.ReadInt32(s);
+                edge = System.Runtime.InteropServices.Marshal.ReadInt32(e);
+                outputselect = System.Runtime.InteropServices.Marshal.ReadInt32(os);
+                trigfrq = System.Runtime.InteropServices.Marshal.ReadInt32(tf);
+                trigcnt = System.Runtime.InteropServices.Marshal.ReadInt32(tc);
+                trigoffset = System.Runtime.InteropServices.Marshal.ReadInt32(to);
                 freeBuffers(m, s, e, os, tf, tc, to);
 
                 return 0;
@@ -832,9 +765,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetReadInput(ptr, 0, active, condition);
-
-            return res;
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_GetReadInput(ptr, 0, active, condition);
         }
 
         // Calculate world coordinates from a profile
@@ -845,39 +776,39 @@ namespace SyreLor
             {
                 return -1;
             }
-            DRAVANIA.SR_3DPOINT pt_tmp = new DRAVANIA.SR_3DPOINT();
-            System.IntPtr tmp = System.Runtime.InteropServices.Marshal.AllocHGlobal(width * System.Runtime.InteropServices.Marshal.SizeOf(pt_tmp));
-            System.Runtime.InteropServices.Marshal.StructureToPtr(pt_tmp, tmp, false);
-            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_CreateWorldData(ptr, startX, width, profil, tmp);
+            DRAVANIA.SR_3DPOINT point = new DRAVANIA.SR_3DPOINT();
+            System.IntPtr pWorld = System.Runtime.InteropServices.Marshal.AllocHGlobal(width * System.Runtime.InteropServices.Marshal.SizeOf(point));
+            System.Runtime.InteropServices.Marshal.StructureToPtr(point, pWorld, false);
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_CreateWorldData(ptr, startX, width, profil, pWorld);
             if (res == 0)
             {
                 for (int i = 0; i < width; i++)
                 {
-                    world[i] = (SR_3DPOINT)Marshal.PtrToStructure(tmp + i * Marshal.SizeOf(pt_tmp), typeof(SR_3DPOINT));
+                    world[i] = (SR_3DPOINT)Marshal.PtrToStructure(pWorld + i * Marshal.SizeOf(point), typeof(SR_3DPOINT));
                 }
-                Marshal.FreeHGlobal(tmp);
+                Marshal.FreeHGlobal(pWorld);
                 return 0;
             }
-            Marshal.FreeHGlobal(tmp);
+            Marshal.FreeHGlobal(pWorld);
             return res;
         }
 
         public static int remapWorldToMatrix(ref DRAVANIA.SR_3DPOINT[] world, ref short[] intens, int len, float range_start, float range_end, ref short[] iS, ref short[] zS, float offsetZ, float scaleZ)
         {
-            DRAVANIA.SR_3DPOINT pt = new DRAVANIA.SR_3DPOINT();
-            System.IntPtr tmp = System.Runtime.InteropServices.Marshal.AllocHGlobal(len * 2);
-            Marshal.Copy(intens, 0, tmp, len);
-            System.IntPtr pt2 = System.Runtime.InteropServices.Marshal.AllocHGlobal(len * System.Runtime.InteropServices.Marshal.SizeOf(pt));
+            DRAVANIA.SR_3DPOINT point = new DRAVANIA.SR_3DPOINT();
+            System.IntPtr pIntens = System.Runtime.InteropServices.Marshal.AllocHGlobal(len * 2);
+            Marshal.Copy(intens, 0, pIntens, len);
+            System.IntPtr pWorld = System.Runtime.InteropServices.Marshal.AllocHGlobal(len * System.Runtime.InteropServices.Marshal.SizeOf(point));
 
-            System.Runtime.InteropServices.Marshal.StructureToPtr(world[0], pt2, false);
+            System.Runtime.InteropServices.Marshal.StructureToPtr(world[0], pWorld, false);
             for (int i = 0; i < len; i++)
             {
-                Marshal.StructureToPtr(world[i], pt2 + i * Marshal.SizeOf(typeof(SR_3DPOINT)), false);
+                Marshal.StructureToPtr(world[i], pWorld + i * Marshal.SizeOf(typeof(SR_3DPOINT)), false);
             }
             System.IntPtr iScalPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(len * 2);
             System.IntPtr zScalPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(len * 2);
 
-            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_RemapWorldToMatrix(pt2, tmp, len, range_start, range_end, iScalPtr, zScalPtr, offsetZ, scaleZ);
+            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_RemapWorldToMatrix(pWorld, pIntens, len, range_start, range_end, iScalPtr, zScalPtr, offsetZ, scaleZ);
 
             if (res == 0)
             {
@@ -886,10 +817,10 @@ namespace SyreLor
                     Marshal.Copy(zScalPtr, zS, 0, len);
                     Marshal.Copy(iScalPtr, iS, 0, len);
                 }
-                freeBuffers(tmp, pt2, iScalPtr, zScalPtr);
+                freeBuffers(pIntens, pWorld, iScalPtr, zScalPtr);
                 return 0;
             }
-            freeBuffers(tmp, pt2, iScalPtr, zScalPtr);
+            freeBuffers(pIntens, pWorld, iScalPtr, zScalPtr);
             return res;
         }
 
@@ -921,17 +852,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            System.IntPtr pLut = System.Runtime.InteropServices.Marshal.AllocHGlobal(2048);
-            byte[] dLut = Enumerable.Repeat((byte)36, 2048).ToArray();
-            System.Runtime.InteropServices.Marshal.Copy(dLut, 0, pLut, 2048);
-            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_ReadLutInfoFile(ptr, DateiPfad, infoLut);
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(pLut);
-
-            if (res == 0)
-            {
-                return 0;
-            }
-            return res;
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_ReadLutInfoFile(ptr, DateiPfad, infoLut);
         }
 
         // Load LUT from file
@@ -957,9 +878,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SaveLutToFile(ptr, DateiPfad, info);
-
-            return res;
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_SaveLutToFile(ptr, DateiPfad, info);
         }
 
         // Get error as readable string
@@ -980,8 +899,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetModule(ptr, rowNum, name, methodName, methodCode, nextName, inst, numModule);
-            return res;
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_GetModule(ptr, rowNum, name, methodName, methodCode, nextName, inst, numModule);
         }
 
         // Set pointer to next module of module at position rowNum
@@ -992,8 +910,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetModule(ptr, rowNum, nextName);
-            return res;
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_SetModule(ptr, rowNum, nextName);
         }
 
         // Get profile packet size and number of profiles to generate sensordata
@@ -1023,8 +940,7 @@ namespace SyreLor
                 return -1;
             }
 
-            int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_SetParamProfile(ptr, 0, packetSize, numOfProfiles);
-            return res;
+            return JalteVan.DRAVANIA_NativeFunctions.SR_API_SetParamProfile(ptr, 0, packetSize, numOfProfiles);
         }
 
         // Get product name like RLC01
@@ -1035,7 +951,7 @@ namespace SyreLor
             {
                 return -1;
             }
-            System.IntPtr prodName = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
+            System.IntPtr prodName = System.Runtime.InteropServices.Marshal.AllocHGlobal(Constants.CAMVERSIONSIZE);
             int res = JalteVan.DRAVANIA_NativeFunctions.SR_API_GetSensorName(ptr, prodName);
 
             productName = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(prodName);
