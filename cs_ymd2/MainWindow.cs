@@ -62,7 +62,7 @@ namespace CSharp_UI
     private static int SensorId1 = 0;
     private static int SensorId2 = 0;
 
-    private const int StsConnected = 30;
+    private const int StsConnected = csDRAVANIA.Constants.STATE_CAMERA_CONNECTED;
 
     public static bool roiSet = false;
     public static bool expSet = false;
@@ -182,9 +182,7 @@ public static bool param_loaded = false;
 
     public static int statusHandle(int SensorId, int msgType, int msgdata1, int msgdata2, string msg)
     {
-      string output1 = msg;
-
-      if (msgType == 4 && msgdata1 == 1)
+      if (msgType == csDRAVANIA.Constants.MSGTYPE_DATA && msgdata1 == csDRAVANIA.Constants.DATATYPE_IO)
         {
         if ((msgdata2 & (1 << 8)) > 0) in0 = true; else in0 = false;
         if ((msgdata2 & (1 << 9)) > 0) in1 = true; else in1 = false;
@@ -192,14 +190,14 @@ public static bool param_loaded = false;
         if ((msgdata2 & (1 << 11)) > 0) in3 = true; else in3 = false;
         }
 
-      if (msgType == 4 && msgdata1 == 1)
+      if (msgType == csDRAVANIA.Constants.MSGTYPE_DATA && msgdata1 == 1)
         {
         alive = true;
         alivecnt++;
         }
       else
         {
-        Console.WriteLine(output1);
+        Console.WriteLine(msg);
         }
       return 0;
     }
@@ -212,8 +210,6 @@ public static bool param_loaded = false;
     csDRAVANIA.CBFunc CB_liveimg = callBk_LiveImage;
     csDRAVANIA.CBFuncDefaultMode CB_default = callBk_default;
 
-
-    int l = 0;
 
 
     public MainWindow()
@@ -268,9 +264,9 @@ public static bool param_loaded = false;
     }
     else
     {
-        string b4_image_loc = (ExePath + @"..\resources\sr_api_csharp_demo\Images\gui_API_Demo.png");
+        string background_image_loc = (ExePath + @"..\resources\sr_api_csharp_demo\Images\gui_API_Demo.png");
         string custCare_image_loc = (ExePath + @"..\resources\sr_api_csharp_demo\Images\GUI_Custcare.png"); 
-        b.ImageSource = new BitmapImage(new Uri(b4_image_loc, UriKind.Absolute));
+        b.ImageSource = new BitmapImage(new Uri(background_image_loc, UriKind.Absolute));
         this.Background = b;
         image1.Source = new BitmapImage(new Uri(custCare_image_loc, UriKind.Absolute));
     }
@@ -302,8 +298,7 @@ public static bool param_loaded = false;
 
     private void dispatcherTimer_Tick(object sender, EventArgs e)
     {
-      int ConnectionState = 0;
-      ConnectionState = csDRAVANIA.getConnectionState(MainWindow.SensorId);
+      int ConnectionState = csDRAVANIA.getConnectionState(MainWindow.SensorId);
       if (ConnectionState == StsConnected && alive == true)
         {
         aliveevent = !aliveevent;
@@ -401,14 +396,13 @@ public static bool param_loaded = false;
         rectangle2.Fill = Brushes.Gainsboro;
         }
 
-      ret = -100;
-      ret = csDRAVANIA.registerUserCB(1, 0x8010, CB_liveimg);
+      ret = csDRAVANIA.registerUserCB(csDRAVANIA.Constants.SRCB_CAMDATAMODE, csDRAVANIA.Constants.DEFAULT_LIVEIMAGE_CHANNEL, CB_liveimg);
       if (ret != 0)
         {
 
         }
 
-      ret = csDRAVANIA.registerUserCB(10, 0x8020, CB_default);
+      ret = csDRAVANIA.registerUserCB(csDRAVANIA.Constants.SRCB_SENSORDEFAULTMODE, csDRAVANIA.Constants.DEFAULT_PROFILEIMAGE_CHANNEL, CB_default);
       if (ret != 0)
         {
 
@@ -500,10 +494,8 @@ public static bool param_loaded = false;
         button16.Visibility = Visibility.Visible;
         button9.Visibility = Visibility.Visible;
 
-        int ret = csDRAVANIA.getConnectionState(SensorId);
-        
         string name = "Sensor0";
-        SensorId1 = csDRAVANIA.connectSensor(name, "192.168.178.200", (ushort)40);
+        SensorId1 = csDRAVANIA.connectSensor(name, csDRAVANIA.Constants.DEFAULT_IP_ADR, csDRAVANIA.Constants.DEFAULT_PORT_NUM);
      
 
         SensorId = SensorId1;
@@ -545,20 +537,16 @@ public static bool param_loaded = false;
     private void close_Application_Click(object sender, RoutedEventArgs e)
     {
         string name = "";
-		int ret = 100;
-        ret = csDRAVANIA.getName(SensorId, ref name);
-		ret = 100;
-        ret = csDRAVANIA.disconnectSensor(name);
+        csDRAVANIA.getName(SensorId, ref name);
+        csDRAVANIA.disconnectSensor(name);
         System.Environment.Exit(0);
 }
 
     private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
     {
         string name = "";
-		int ret = 100 ;
-        ret = csDRAVANIA.getName(SensorId,ref name);
-		ret = 100 ;
-        ret = csDRAVANIA.disconnectSensor(name);
+        csDRAVANIA.getName(SensorId,ref name);
+        csDRAVANIA.disconnectSensor(name);
 
         System.Environment.Exit(0);
     }
@@ -616,13 +604,13 @@ public static bool param_loaded = false;
                
         if (ret != 0) flag = 1;
 
-        ret = csDRAVANIA.setLaser(SensorId, 1, 0, 1, 100);
+        ret = csDRAVANIA.setLaser(SensorId, csDRAVANIA.Constants.LASER_CONTINOUS, csDRAVANIA.Constants.LASER_SW_ONLY, csDRAVANIA.Constants.LASER_ENABLE, 100);
                 
         Console.WriteLine("Laser Set Return" + ret);
 
         if (ret != 0) flag = 1;
 
-        ret = csDRAVANIA.setOutput(SensorId, 1, 1);
+        ret = csDRAVANIA.setOutput(SensorId, 1, csDRAVANIA.Constants.IO_HIGH);
 
         Console.WriteLine("Set Output 1 value:" + 1);
 
@@ -633,36 +621,39 @@ public static bool param_loaded = false;
         Console.WriteLine("Input 1 value:" + centerX);
 
         if (ret != 0) flag = 1;
-        int pFlagMRR = 0;
-        int pFlagSRR = 0;
-        int pExpTime = 0;
-        int pModulationChannel = 0;
-        int pInputDelay = 0;
-        int pSensorWidth = 0;
-        ret = csDRAVANIA.getImager(SensorId, ref pFlagMRR, ref pFlagSRR, ref pExpTime, ref pModulationChannel,
-            ref pInputDelay, ref pSensorWidth);
-        Console.WriteLine("GetImager -  " + pFlagMRR + ":" + pFlagSRR + ":" + pExpTime + ":" + pModulationChannel + ":" +
-                pInputDelay + ":" + pSensorWidth);
+        int imgStartX = 0;
+        int imgStartY = 0;
+        int imgWidth = 0;
+        int imgHeight = 0;
+        int imgGainEnable = 0;
+        int imgGain = 0;
+        ret = csDRAVANIA.getImager(SensorId, ref imgStartX, ref imgStartY, ref imgWidth, ref imgHeight,
+            ref imgGainEnable, ref imgGain);
+        Console.WriteLine("GetImager -  " + imgStartX + ":" + imgStartY + ":" + imgWidth + ":" + imgHeight + ":" +
+                imgGainEnable + ":" + imgGain);
 
         if (ret != 0) flag = 1;
-        ret = csDRAVANIA.getExposure(SensorId, ref pFlagMRR, ref pFlagSRR, ref pExpTime);
-        Console.WriteLine("GetExposure -  " + pFlagMRR + ":" + pFlagSRR + ":" + pExpTime);
+        int doubleExpo = 0;
+        int expoSmall = 0;
+        int expoLarge = 0;
+        ret = csDRAVANIA.getExposure(SensorId, ref doubleExpo, ref expoSmall, ref expoLarge);
+        Console.WriteLine("GetExposure -  " + doubleExpo + ":" + expoSmall + ":" + expoLarge);
 
         if (ret != 0) flag = 1;
 
-        int pEnableMaster = 0;
-        int pRunMode = 0;
-        int pRate = 0;
-        int pTrigSrc = 0;
-        int pInterleave1 = 0;
-        int pInterleave2 = 0;
-        int pInterleave3 = 0;
+        int trigMode = 0;
+        int trigSource = 0;
+        int trigEdge = 0;
+        int trigOutputSelect = 0;
+        int trigFrq = 0;
+        int trigCnt = 0;
+        int trigOffset = 0;
 
-        ret = csDRAVANIA.getTrigger(SensorId, ref pEnableMaster, ref pRunMode, ref pRate,
-            ref pTrigSrc, ref pInterleave1, ref pInterleave2, ref pInterleave3);
+        ret = csDRAVANIA.getTrigger(SensorId, ref trigMode, ref trigSource, ref trigEdge,
+            ref trigOutputSelect, ref trigFrq, ref trigCnt, ref trigOffset);
 
-        Console.WriteLine("GetTrigger -  " + pEnableMaster + ":" + pRunMode + ":" + pRate + ":" + pTrigSrc +
-              ":" + pInterleave1 + ":" + pInterleave2 + ":" + pInterleave3);
+        Console.WriteLine("GetTrigger -  " + trigMode + ":" + trigSource + ":" + trigEdge + ":" + trigOutputSelect +
+              ":" + trigFrq + ":" + trigCnt + ":" + trigOffset);
 
         if (ret != 0) flag = 1;
         ret = csDRAVANIA.getErrorString(-1002, ref version);
@@ -788,8 +779,7 @@ public static bool param_loaded = false;
             if (par == 0)
             {
                 if (!exeApiFlag) {
-                    string paramloc = projectDir + @"\..\resources\sr_api_csharp_demo\Parameter\SR700_LiveImage.par";
-                    ret = csDRAVANIA.readCamParsFromFile(paramloc);
+                    ret = csDRAVANIA.readCamParsFromFile(projectDir + @"\..\resources\sr_api_csharp_demo\Parameter\SR700_LiveImage.par");
 
                 } else {
                     ret = csDRAVANIA.readCamParsFromFile(ExePath + @"..\resources\sr_api_csharp_demo\Parameter\SR700_LiveImage.par"); 
@@ -812,20 +802,9 @@ public static bool param_loaded = false;
                 ret = csDRAVANIA.setImager(SensorId, 0, 0, inpWidth, inpHeight, 0, 0);
                 }
             ret = csDRAVANIA.sendParsToCam(SensorId);
-            if (ret != 0)
-                ;
-
-
-            else
+            if (ret == 0)
                 {
-                if (par == 0)
-                    {
-                    param_loaded = true;
-                    }
-                else
-                    {
-                    param_loaded = true;
-                    }
+                param_loaded = true;
                 }
 
 
@@ -843,14 +822,13 @@ public static bool param_loaded = false;
     {
       const double dpi = 96.0;
 
-      short[] arr = null;
       while (true)
         {
         if (livValid == 1)
           {
 
 
-                lock (arr = Imagedata)
+                lock (Imagedata)
                 {
                     for (int j = 0; j < (livHeight / divY); j++)
                     {
@@ -963,19 +941,15 @@ public static bool param_loaded = false;
         {
         const double dpi = 96.0;
 
-        short[] profDatacpLoc;
-        short[] intensDatacpLoc;
-        short[] lltDatacpLoc;
-
         while (true)
             {
             if (profValid == 1)
                 {
-                lock (profDatacpLoc = profData)
+                lock (profData)
                 {
-                    lock (intensDatacpLoc = intensData)
+                    lock (intensData)
                     {
-                        lock (lltDatacpLoc = lltData)
+                        lock (lltData)
                         {
 
                             int max = 0;
@@ -1216,11 +1190,11 @@ public static bool param_loaded = false;
     {
 
             int ret;
-            if (output0.IsChecked == true) ret = csDRAVANIA.setOutput(SensorId, 0, 1);
-            else if (output0.IsChecked == false) ret = csDRAVANIA.setOutput(SensorId, 0, 0);
+            if (output0.IsChecked == true) ret = csDRAVANIA.setOutput(SensorId, 0, csDRAVANIA.Constants.IO_HIGH);
+            else if (output0.IsChecked == false) ret = csDRAVANIA.setOutput(SensorId, 0, csDRAVANIA.Constants.IO_LOW);
 
-            if (output1.IsChecked == true) ret = csDRAVANIA.setOutput(SensorId, 1, 1);
-            else if (output1.IsChecked == false) ret = csDRAVANIA.setOutput(SensorId, 1, 0);
+            if (output1.IsChecked == true) ret = csDRAVANIA.setOutput(SensorId, 1, csDRAVANIA.Constants.IO_HIGH);
+            else if (output1.IsChecked == false) ret = csDRAVANIA.setOutput(SensorId, 1, csDRAVANIA.Constants.IO_LOW);
 
 
 
@@ -1234,21 +1208,21 @@ public static bool param_loaded = false;
 
     private bool areAllValidNumericChars(string str)
     {
-      bool mistake = true;
+      bool allDigits = true;
 
 
       int len = str.Length;
 
       for (int i = 0; i < len; i++)
         {
-        char i1 = str[i];
-        mistake = mistake & char.IsDigit(i1);
+        char c = str[i];
+        allDigits = allDigits & char.IsDigit(c);
 
         ////////make sure all characters in the existing text and the newly input text is a valid Numeric value.
         //item is invalid if there exists any non numeric item.
         }
 
-      return mistake;
+      return allDigits;
     }
 
     private void setROI_Clicked(object sender, RoutedEventArgs e)
@@ -1578,7 +1552,7 @@ public static bool param_loaded = false;
       int ConnectionState = csDRAVANIA.getConnectionState(SensorId);
       if (ConnectionState == StsConnected)
       {
-        ret = csDRAVANIA.setLaser(SensorId, 1, 99, 1, 100);
+        ret = csDRAVANIA.setLaser(SensorId, csDRAVANIA.Constants.LASER_CONTINOUS, csDRAVANIA.Constants.LASER_DONOTCHANGE, csDRAVANIA.Constants.LASER_ENABLE, 100);
         if (ret == 0)
           {
           button12.Visibility = Visibility.Hidden;
@@ -1593,7 +1567,7 @@ public static bool param_loaded = false;
       int ConnectionState = csDRAVANIA.getConnectionState(SensorId);
       if (ConnectionState == StsConnected)
       {
-        ret = csDRAVANIA.setLaser(SensorId, 1, 99, 0, 100);
+        ret = csDRAVANIA.setLaser(SensorId, csDRAVANIA.Constants.LASER_CONTINOUS, csDRAVANIA.Constants.LASER_DONOTCHANGE, csDRAVANIA.Constants.LASER_DISABLE, 100);
         if (ret == 0)
         {
           button12.Visibility = Visibility.Visible;

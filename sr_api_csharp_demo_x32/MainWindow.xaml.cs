@@ -29,15 +29,15 @@ namespace CSharp_UI
 
         private static System.Windows.Controls.Image img = new System.Windows.Controls.Image();
         public static volatile int livWidth = 0, livHeight = 0, livStartX = 0, livValid = 0;
-        public static short[] Imagedata = new short[2165760];
-        public static byte[] Imagedatacp = new byte[2165760];
-        public static short[] profData = new short[6020000];
-        public static short[] intensData = new short[6020000];
-        public static short[] lltData = new short[6020000];
+        public static short[] Imagedata = new short[livImgMaxHeight * livImgMaxWidth];
+        public static byte[] Imagedatacp = new byte[livImgMaxHeight * livImgMaxWidth];
+        public static short[] profData = new short[profMaxHeight * profMaxWidth];
+        public static short[] intensData = new short[profMaxHeight * profMaxWidth];
+        public static short[] lltData = new short[profMaxHeight * profMaxWidth];
 
-        public static short[] profDatacp = new short[6020000];
-        public static short[] intensDatacp = new short[6020000];
-        public static short[] lltDatacp = new short[6020000];
+        public static short[] profDatacp = new short[profMaxHeight * profMaxWidth];
+        public static short[] intensDatacp = new short[profMaxHeight * profMaxWidth];
+        public static short[] lltDatacp = new short[profMaxHeight * profMaxWidth];
 
         public static volatile int
             profWidth = 0, profHeight = 0, profStartX = 0, profValid = 0;
@@ -92,8 +92,7 @@ namespace CSharp_UI
         public static bool in0 = false, in1 = false, in2 = false, in3 = false;
         public static int statusHandle(int SensorId, int msgType, int msgdata1, int msgdata2, string msg)
         {
-            string str = msg;
-            if (msgType == 4 && msgdata1 == 1)
+            if (msgType == DRAVANIA.Constants.MSGTYPE_DATA && msgdata1 == DRAVANIA.Constants.DATATYPE_IO)
             {
                 if ((msgdata2 & 0x0100) > 0)
                 {
@@ -128,14 +127,14 @@ namespace CSharp_UI
                     in3 = false;
                 }
             }
-            if (msgType == 4 && msgdata1 == (int)DRAVANIA.Status.STATUS_PONG)  // PONG - RESPONSE TO PING MESSAGE 0(Status)-4(PONG)-1(pong_error)
+            if (msgType == DRAVANIA.Constants.MSGTYPE_DATA && msgdata1 == (int)DRAVANIA.Status.STATUS_PONG)  // PONG - RESPONSE TO PING MESSAGE 0(Status)-4(PONG)-1(pong_error)
             {
                 alive = true;
                 alivecnt++;
             }
             else
             {
-                Console.WriteLine(str);
+                Console.WriteLine(msg);
             }
             return 0;
         }
@@ -146,7 +145,7 @@ namespace CSharp_UI
         // APPLICATION VARIABLES
         public static int inpWidth = 0, inpHeight = 0, inpStartX = 0, inpStartY = 0;      // Setup-ROI
         public static int expSmall = 0, expLarge = 0, enDoubleExpo = 0;                   // Setup-Exposure
-        private int l = 0, actsenswidth = 0, actsensheight = 0;
+        private int actsenswidth = 0, actsensheight = 0;
         public static string ExePath;
         public static string[] parts; public static string lastWord;
         public static bool exeApiFlag, laseron = false;
@@ -317,7 +316,6 @@ namespace CSharp_UI
             {
                 return;
             }
-            rc = -100;
             rc = DRAVANIA.registerUserCB(
                 (int)DRAVANIA.CB_TYPE.CBTYPE_EVENTBASED, (int)DRAVANIA.CbData.CBDATA_PROFILE, CB_liveimg);
             rc = DRAVANIA.registerUserCB(
@@ -402,10 +400,9 @@ namespace CSharp_UI
             string name;
             button16.Visibility = Visibility.Visible;
             button9.Visibility = Visibility.Visible;
-            int status = DRAVANIA.getConnectionState(SensorId);
 
             name = "Sensor0";           
-            SensorId1 = DRAVANIA.connectSensor(name, "192.168.178.200", (ushort)40);
+            SensorId1 = DRAVANIA.connectSensor(name, DRAVANIA.Constants.DEFAULT_IP_ADR, DRAVANIA.Constants.DEFAULT_PORT_NUM);
             SensorId = SensorId1;
         }
 
@@ -475,31 +472,31 @@ namespace CSharp_UI
                 Console.WriteLine("Centre X =" + centerPosX + " Centre Y =" + centerPosY);
                 if (rc != 0) retv = 1;
 
-                rc = DRAVANIA.setLaser(SensorId, 1, 0, 1, 100);
+                rc = DRAVANIA.setLaser(SensorId, DRAVANIA.Constants.LASER_CONTINOUS, DRAVANIA.Constants.LASER_SW_ONLY, DRAVANIA.Constants.LASER_ENABLE, 100);
                 Console.WriteLine("Laser Set Return" + rc);
                 if (rc != 0)
                     retv = 1;
 
-                rc = DRAVANIA.setOutput(SensorId, 1, 1);
+                rc = DRAVANIA.setOutput(SensorId, 1, DRAVANIA.Constants.IO_HIGH);
                 Console.WriteLine("Set Output 1 value:" + 1);
                 if (rc != 0) retv = 1;
                 rc = DRAVANIA.getInput(SensorId, 1, ref centerPosX);
                 Console.WriteLine("Input 1 value:" + centerPosX);
                 if (rc != 0) retv = 1;
 
-                int start_x = 0, start_y = 0, width = 0, height = 0, dummy1 = 0, dummy2 = 0;
-                rc = DRAVANIA.getImager(SensorId, ref start_x, ref start_y, ref width, ref height, ref dummy1, ref dummy2);
-                Console.WriteLine("GetImager -  " + start_x + ":" + start_y + ":" + width + ":" + height + ":" + dummy1 + ":" + dummy2);
+                int start_x = 0, start_y = 0, width = 0, height = 0, imgGainEnable = 0, imgGain = 0;
+                rc = DRAVANIA.getImager(SensorId, ref start_x, ref start_y, ref width, ref height, ref imgGainEnable, ref imgGain);
+                Console.WriteLine("GetImager -  " + start_x + ":" + start_y + ":" + width + ":" + height + ":" + imgGainEnable + ":" + imgGain);
                 if (rc != 0) retv = 1;
 
-                int doubleExpo = 0, l1 = 0, l2 = 0;
-                rc = DRAVANIA.getExposure(SensorId, ref doubleExpo, ref l1, ref l2);
-                Console.WriteLine("GetExposure -  " + doubleExpo + ":" + l1 + ":" + l2);
+                int doubleExpo = 0, expoSmall = 0, expoLarge = 0;
+                rc = DRAVANIA.getExposure(SensorId, ref doubleExpo, ref expoSmall, ref expoLarge);
+                Console.WriteLine("GetExposure -  " + doubleExpo + ":" + expoSmall + ":" + expoLarge);
                 if (rc != 0) retv = 1;
 
-                int a = 0, b = 0, c = 0, d = 0, e = 0, f = 0, g = 0;
-                rc = DRAVANIA.getTrigger(SensorId, ref a, ref b, ref c, ref d, ref e, ref f, ref g);
-                Console.WriteLine("GetTrigger -  " + a + ":" + b + ":" + c + ":" + d + ":" + e + ":" + f + ":" + g);
+                int trigMode = 0, trigSource = 0, trigEdge = 0, trigOutputSelect = 0, trigFrq = 0, trigCnt = 0, trigOffset = 0;
+                rc = DRAVANIA.getTrigger(SensorId, ref trigMode, ref trigSource, ref trigEdge, ref trigOutputSelect, ref trigFrq, ref trigCnt, ref trigOffset);
+                Console.WriteLine("GetTrigger -  " + trigMode + ":" + trigSource + ":" + trigEdge + ":" + trigOutputSelect + ":" + trigFrq + ":" + trigCnt + ":" + trigOffset);
                 if (rc != 0) retv = 1;
 
                 rc = DRAVANIA.getErrorString(-1002, ref sversion);  // ERROR_PROFILETRANSFER => -1002
@@ -566,7 +563,7 @@ namespace CSharp_UI
                 short[] intensity = Enumerable.ToArray(Enumerable.Repeat((short)(0x10), wdhperrow));
                 var rgpucols = new short[wdhperrow];
                 var rgpurows = new short[wdhperrow];
-                float x0 = (float)-28.248173, z0 = (float)28.12141, wd = 30.0f, pitchXY = (float)0.01;
+                float x0 = -28.248173f, z0 = 28.12141f, wd = 30.0f, pitchXY = 0.01f;
                 rc = DRAVANIA.remapWorldToMatrix(ref rgpucoords, ref intensity, wdhperrow, x0, z0, ref rgpucols, ref rgpurows, wd, pitchXY);
                 if (rc != 0)
                     retv = 1;
@@ -621,14 +618,7 @@ namespace CSharp_UI
                 rc = DRAVANIA.sendParsToCam(SensorId);
                 if (rc != 0)
                 return;
-                 if (par == (int)DRAVANIA.CONFIG_PARFILES.PAR_SR7000_LIVEIMAGE)
-                {
-                    param_loaded = true;
-                }
-                else
-                {
-                    param_loaded = true;
-                }
+                param_loaded = true;
             }
         }
 
@@ -949,13 +939,13 @@ namespace CSharp_UI
         private void output_Check(object sender, RoutedEventArgs e)
         {
             if (output0.IsChecked == true)
-                DRAVANIA.setOutput(SensorId, 0, 1);
+                DRAVANIA.setOutput(SensorId, 0, DRAVANIA.Constants.IO_HIGH);
             else if (output0.IsChecked == false)
-                DRAVANIA.setOutput(SensorId, 0, 0);
+                DRAVANIA.setOutput(SensorId, 0, DRAVANIA.Constants.IO_LOW);
             if (output1.IsChecked == true)
-                DRAVANIA.setOutput(SensorId, 1, 1);
+                DRAVANIA.setOutput(SensorId, 1, DRAVANIA.Constants.IO_HIGH);
             else if (output1.IsChecked == false)
-                DRAVANIA.setOutput(SensorId, 1, 0);
+                DRAVANIA.setOutput(SensorId, 1, DRAVANIA.Constants.IO_LOW);
         }
 
         private bool areAllValidNumericChars(string str)
@@ -1247,7 +1237,7 @@ namespace CSharp_UI
             int status = DRAVANIA.getConnectionState(SensorId);
             if (status == (int)DRAVANIA.ConnState.CONN_CONNECTED)
             {
-                rc = DRAVANIA.setLaser(SensorId, 1, 99, 1, 100);
+                rc = DRAVANIA.setLaser(SensorId, DRAVANIA.Constants.LASER_CONTINOUS, DRAVANIA.Constants.LASER_DONOTCHANGE, DRAVANIA.Constants.LASER_ENABLE, 100);
                 if (rc == 0)
                 {
                     button12.Visibility = Visibility.Hidden;
@@ -1262,7 +1252,7 @@ namespace CSharp_UI
             int status = DRAVANIA.getConnectionState(SensorId);
             if (status == (int)DRAVANIA.ConnState.CONN_CONNECTED)
             {
-                rc = DRAVANIA.setLaser(SensorId, 1, 99, 0, 100);
+                rc = DRAVANIA.setLaser(SensorId, DRAVANIA.Constants.LASER_CONTINOUS, DRAVANIA.Constants.LASER_DONOTCHANGE, DRAVANIA.Constants.LASER_DISABLE, 100);
                 if (rc == 0)
                 {
                     button12.Visibility = Visibility.Visible;
