@@ -725,9 +725,6 @@ namespace SyreLor
             {
                 width = Marshal.ReadInt32(pWidth);
                 height = Marshal.ReadInt32(pHeight);
-                freeBuffers(pWidth, pHeight);
-
-                return 0;
             }
             freeBuffers(pWidth, pHeight);
             return result;
@@ -755,9 +752,6 @@ namespace SyreLor
             {
                 centerX = Marshal.ReadInt32(pCenterX);
                 centerY = Marshal.ReadInt32(pCenterY);
-                freeBuffers(pCenterX, pCenterY);
-                return 0;
-
             }
             freeBuffers(pCenterX, pCenterY);
             return result;
@@ -818,9 +812,6 @@ namespace SyreLor
             if (result == 0)
             {
                 val = Marshal.ReadInt32(pointerTOval);
-                Marshal.FreeHGlobal(pointerTOval);
-                return 0;
-
             }
             Marshal.FreeHGlobal(pointerTOval);
             return result;
@@ -955,15 +946,9 @@ namespace SyreLor
                 height    = Marshal.ReadInt32(pointerToHeight);
                 gainEnable = Marshal.ReadInt32(pointerToGainenable);
                 gain      = Marshal.ReadInt32(pointerToGain);
-                freeBuffers(pointerToStartx, pointerToStarty, pointerToWidth, pointerToHeight, pointerToGainenable, pointerToGain);
-                return 0;
-
             }
-            else
-            {
-                freeBuffers(pointerToStartx, pointerToStarty, pointerToWidth, pointerToHeight, pointerToGainenable, pointerToGain);
-                return result;
-            }
+            freeBuffers(pointerToStartx, pointerToStarty, pointerToWidth, pointerToHeight, pointerToGainenable, pointerToGain);
+            return result;
         }
 
         /// <summary>
@@ -990,16 +975,9 @@ namespace SyreLor
                 expo_small = Marshal.ReadInt32(pointerToExpSmall);
                 expo_large = Marshal.ReadInt32(pointerToExpLarge);
                 enableDoubleExpo = Marshal.ReadInt32(pointerToEnableDoubleExpo);
-                freeBuffers(pointerToExpSmall, pointerToExpLarge, pointerToEnableDoubleExpo);
-
-                return 0;
-
             }
-            else
-            {
-                freeBuffers(pointerToExpSmall, pointerToExpLarge, pointerToEnableDoubleExpo);
-                return result;
-            }
+            freeBuffers(pointerToExpSmall, pointerToExpLarge, pointerToEnableDoubleExpo);
+            return result;
 
         }
 
@@ -1040,15 +1018,9 @@ namespace SyreLor
                 trigfrq = Marshal.ReadInt32(pointerTotrigfrq);
                 trigcnt = Marshal.ReadInt32(pointerTotrigcnt);
                 trigoffset = Marshal.ReadInt32(pointerTotrigoffset);
-                freeBuffers(pointerTomode, pointerTosource, pointerToedge, pointerTooutputselect, pointerTotrigfrq, pointerTotrigcnt, pointerTotrigoffset);
-                return 0;
-
             }
-            else
-            {
-                freeBuffers(pointerTomode, pointerTosource, pointerToedge, pointerTooutputselect, pointerTotrigfrq, pointerTotrigcnt, pointerTotrigoffset);
-                return result;
-            }
+            freeBuffers(pointerTomode, pointerTosource, pointerToedge, pointerTooutputselect, pointerTotrigfrq, pointerTotrigcnt, pointerTotrigoffset);
+            return result;
 
         }
 
@@ -1156,15 +1128,9 @@ namespace SyreLor
                 {
                     world[i] = (SR_3DPOINT)Marshal.PtrToStructure(pointerToWorld + (i * Marshal.SizeOf(point)), typeof(SR_3DPOINT));
                 }
-                Marshal.FreeHGlobal(pointerToWorld);
-
-                return 0;
             }
-            else
-            {
-                Marshal.FreeHGlobal(pointerToWorld);
-                return result;
-            }
+            Marshal.FreeHGlobal(pointerToWorld);
+            return result;
 
         }
 
@@ -1204,14 +1170,9 @@ namespace SyreLor
                     Marshal.Copy(pointerToiS, iS, 0, len);
 
                 }
-                freeBuffers(pointerTointens, pointerToworld, pointerToiS, pointerTozS);
-                return 0;
             }
-            else
-            {
-                freeBuffers(pointerTointens, pointerToworld, pointerToiS, pointerTozS);
-                return result;
-            }
+            freeBuffers(pointerTointens, pointerToworld, pointerToiS, pointerTozS);
+            return result;
         }
 
         /// <summary>

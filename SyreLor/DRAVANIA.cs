@@ -540,8 +540,6 @@ namespace SyreLor
             {
                 width = System.Runtime.InteropServices.Marshal.ReadInt32(w);
                 height = System.Runtime.InteropServices.Marshal.ReadInt32(h);
-                freeBuffers(w, h);
-                return 0;
             }
             freeBuffers(w, h);
             return res;
@@ -562,8 +560,6 @@ namespace SyreLor
             {
                 centerX = System.Runtime.InteropServices.Marshal.ReadInt32(x);
                 centerY = System.Runtime.InteropServices.Marshal.ReadInt32(y);
-                freeBuffers(x, y);
-                return 0;
             }
             freeBuffers(x, y);
             return res;
@@ -609,8 +605,6 @@ namespace SyreLor
             if (res == 0)
             {
                 val = System.Runtime.InteropServices.Marshal.ReadInt32(inputVal);
-                System.Runtime.InteropServices.Marshal.FreeHGlobal(inputVal);
-                return 0;
             }
 
             System.Runtime.InteropServices.Marshal.FreeHGlobal(inputVal);
@@ -690,9 +684,6 @@ namespace SyreLor
                 height = System.Runtime.InteropServices.Marshal.ReadInt32(h);
                 gainEnable = System.Runtime.InteropServices.Marshal.ReadInt32(ge);
                 gain = System.Runtime.InteropServices.Marshal.ReadInt32(gv);
-                freeBuffers(sx, sy, w, h, ge, gv);
-
-                return 0;
             }
             freeBuffers(sx, sy, w, h, ge, gv);
             return res;
@@ -715,9 +706,6 @@ namespace SyreLor
                 expo_small = System.Runtime.InteropServices.Marshal.ReadInt32(expos);
                 expo_large = System.Runtime.InteropServices.Marshal.ReadInt32(expol);
                 enableDoubleExpo = System.Runtime.InteropServices.Marshal.ReadInt32(ede);
-                freeBuffers(expos, expol, ede);
-
-                return 0;
             }
             freeBuffers(expos, expol, ede);
             return res;
@@ -749,9 +737,6 @@ namespace SyreLor
                 trigfrq = System.Runtime.InteropServices.Marshal.ReadInt32(tf);
                 trigcnt = System.Runtime.InteropServices.Marshal.ReadInt32(tc);
                 trigoffset = System.Runtime.InteropServices.Marshal.ReadInt32(to);
-                freeBuffers(m, s, e, os, tf, tc, to);
-
-                return 0;
             }
             freeBuffers(m, s, e, os, tf, tc, to);
             return res;
@@ -786,8 +771,6 @@ namespace SyreLor
                 {
                     world[i] = (SR_3DPOINT)Marshal.PtrToStructure(pWorld + i * Marshal.SizeOf(point), typeof(SR_3DPOINT));
                 }
-                Marshal.FreeHGlobal(pWorld);
-                return 0;
             }
             Marshal.FreeHGlobal(pWorld);
             return res;
@@ -817,8 +800,6 @@ namespace SyreLor
                     Marshal.Copy(zScalPtr, zS, 0, len);
                     Marshal.Copy(iScalPtr, iS, 0, len);
                 }
-                freeBuffers(pIntens, pWorld, iScalPtr, zScalPtr);
-                return 0;
             }
             freeBuffers(pIntens, pWorld, iScalPtr, zScalPtr);
             return res;
